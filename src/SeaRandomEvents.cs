@@ -4,6 +4,9 @@ using LitJson;
 using RalteNex;
 using Braveland.GameData;
 using Braveland.Book3.GameData;
+using PPTech;
+using Player = Braveland.Book3.GameData.Player;
+using Progress = Braveland.Book3.GameData.Progress;
 
 namespace Braveland.Book3 {
 	public static class SeaRandomEvents {
