@@ -170,7 +170,7 @@ namespace Braveland.Book3.GameData
 
 					var emptySlot = Groups[gi].Slots[randomEmptySlot];
 
-					var searchUp = true;
+					var searchUp = false;
 					// Alternates downward and upward one tier at a time: j=0 tries Min-1, j=1
 					// Max+1, j=2 Min-2 and so on. It stops once a step falls outside 1..4 right
 					// after an earlier step also did.
@@ -291,11 +291,28 @@ namespace Braveland.Book3.GameData
 
 	public class ItemGenerationSlotAttribute : StringSelectAttribute
 	{
-		public ItemGenerationSlotAttribute(string subName)
-		{}
+		private readonly string groupName;
 
+		public ItemGenerationSlotAttribute(string subName)
+		{
+			groupName = subName;
+		}
+
+		/// <summary>
+		/// Adds the slot names of the group, in order.
+		/// </summary>
 		public override void FillItems(List<string> items)
 		{
+			foreach (var group in ItemGeneration.Groups)
+			{
+				if (group.Name == groupName)
+				{
+					foreach (var slot in group.Slots)
+					{
+						items.Add(slot.Name);
+					}
+				}
+			}
 		}
 	}
 }

@@ -1,0 +1,7 @@
+public static class AchievementHelper
+{
+	public static void ReportSeaEvent()
+	{
+		throw new System.NotImplementedException();
+	}
+}

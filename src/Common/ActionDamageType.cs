@@ -1,0 +1,5 @@
+public enum ActionDamageType
+{
+	Physical,
+	Magical
+}

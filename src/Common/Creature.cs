@@ -1,0 +1,16 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SpecialAction
+{
+	public bool isLocked;
+}
+
+public class Creature : MonoBehaviour
+{
+	public CreatureMetadata metadata;
+	public PPSprite sprite;
+	public SpecialAction[] specialActions;
+
+	public CreatureStack stack { get; set; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FieldTile : MonoBehaviour
+{
+	public CreatureStack creature { get; set; }
+}

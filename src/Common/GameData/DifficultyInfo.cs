@@ -1,0 +1,7 @@
+namespace Braveland.GameData
+{
+	public class DifficultyInfo
+	{
+		public string Name;
+	}
+}

@@ -1,0 +1,12 @@
+namespace Braveland.GameData
+{
+	public enum ItemSlot
+	{
+		Weapon,
+		Armor,
+		Head,
+		Boots,
+		Ring,
+		Amulet
+	}
+}

@@ -1,0 +1,9 @@
+namespace Braveland.GameData
+{
+	public enum PlayerAttribute
+	{
+		Leadership,
+		Attack,
+		Defense
+	}
+}

@@ -1,0 +1,6 @@
+public class ItemAttributeIcon
+{
+	public string icon;
+	public string value;
+	public float extraOffset;
+}

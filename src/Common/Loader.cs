@@ -1,0 +1,7 @@
+public static class Loader
+{
+	public static void FinishLoadingMain()
+	{
+		PPTech.Localization.Load();
+	}
+}

@@ -1,0 +1,12 @@
+namespace Braveland.Book3.GameData
+{
+	public enum HeroAttribute
+	{
+		HitPoints,
+		Damage,
+		Speed,
+		Initiative,
+		PhysicalDefense,
+		MagicalDefense
+	}
+}
