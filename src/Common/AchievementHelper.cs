@@ -2,6 +2,6 @@ public static class AchievementHelper
 {
 	public static void ReportSeaEvent()
 	{
-		throw new System.NotImplementedException();
+		AchievementManager.ReportAchievement("sea_event");
 	}
 }

@@ -1,9 +1,24 @@
+using System.Collections;
+using Braveland.GameData;
 using LitJson;
 using UnityEngine;
 
 public class WorldMap : SingletonBehaviour<WorldMap>
 {
 	public BattleTutorialMessage tutorialMessagePrototype;
+
+	/// <summary>
+	/// A reward popup (text and image); runs until the user closes it.
+	/// </summary>
+	public IEnumerator ShowReward(string text, PPTextureBundleBase bundle, string sprite)
+	{
+		var popup = AlertPopup.Create(20, text);
+		popup.SetImage(bundle, sprite);
+		while (popup)
+		{
+			yield return null;
+		}
+	}
 }
 
 public class WorldMapNode : MonoBehaviour
@@ -17,11 +32,31 @@ public class WorldMapEvent : MonoBehaviour
 
 	public JObject config
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return configW; }
 	}
 
+	/// <summary>
+	/// The event's own object in the save's variables, made on first use.
+	/// </summary>
 	public JObject configW
 	{
-		get { throw new System.NotImplementedException(); }
+		get
+		{
+			var data = Save.Current.Variables.Data;
+			var key = node.name + "." + name;
+			JValue value;
+			if (!data.TryGetValue(key, out value))
+			{
+				data[key] = value = new JObject();
+			}
+			return (JObject)value;
+		}
+	}
+
+	/// <summary>
+	/// Takes the outcome of a battle started from this event.
+	/// </summary>
+	public virtual void ProcessNotification(JValue notification)
+	{
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using Braveland.GameData;
 using UnityEngine;
 
 public class WorldMapScript : MonoBehaviour
@@ -7,11 +8,15 @@ public class WorldMapScript : MonoBehaviour
 
 	public IEnumerator AddItem(Item item, string text)
 	{
-		throw new System.NotImplementedException();
+		Save.Current.Player.Items.Add(item);
+		// Items name their icon only.
+		return WorldMap.current.ShowReward(text, null, item.icon);
 	}
 
 	public IEnumerator JoinCommon(string creature, int count, string text)
 	{
-		throw new System.NotImplementedException();
+		var metadata = CreatureMetadata.Find(creature);
+		Save.Current.Player.AddCreatures(metadata, count);
+		return WorldMap.current.ShowReward(text, metadata.iconSpriteBundle, metadata.iconSprite);
 	}
 }
