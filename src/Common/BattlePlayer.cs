@@ -19,6 +19,6 @@ public class BattlePlayer : MonoBehaviour
 
 	public List<CreatureStack> aliveArmy
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return totalArmy.FindAll(stack => !stack.isDead); }
 	}
 }

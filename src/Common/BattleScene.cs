@@ -1,4 +1,10 @@
+using System.Collections;
+using System.Linq;
+using Braveland.Book3;
+using Braveland.GameData;
+using PPTech;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public enum BattleScenePlayerAction
 {
@@ -14,13 +20,18 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	public static string missionNode;
 	public static string missionEvent;
 	public static string checkpoint;
+	// The scene the battle was loaded from (set by whoever loads it); loaded again afterwards
+	// unless sceneToReturn is set.
+	public static string previousScene;
 
+	public BattleSceneScript script;
 	public BattleTutorialLogic tutorial;
 	public bool hideWinPopup;
 	public string sceneToReturn;
 	public PPButtonBase exitButton;
 	public PPButtonBase specialButton;
 	public PPButtonBase rageButton;
+	public PirateSpellsPopup spellsPopupPrototype;
 	public BattleTutorialMessage tutorialMessageWaitPrototype;
 	public BattleTutorialMessage tutorialMessageArrowPrototype;
 
@@ -29,40 +40,327 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	public BattlePlayer currentPlayer { get; private set; }
 	public CreatureStack currentStack { get; private set; }
 	public BattleScenePlayerAction playerAction { get; set; }
+	// The tile of playerAction (Move, Action).
+	public FieldTile actionTile { get; set; }
 	public bool skipPhase { get; set; }
+	// Chosen in the spells popup: the user's next Action casts it.
+	public Spell selectedSpell { get; private set; }
+	// Armed by SelectSpecial for the rest of the turn.
+	public SpecialAction specialAction { get; private set; }
+
+	private bool _waitingForUser;
+	private bool _ended;
 
 	public BattleTutorialMessageCorner ShowTutorialMessageWaitLocalized(FieldTile tile, string key, string text)
 	{
-		throw new System.NotImplementedException();
+		return (BattleTutorialMessageCorner)ShowTutorialMessageLocalized(tutorialMessageWaitPrototype, InFront(tile), key, text, tile.transform);
 	}
 
 	public BattleTutorialMessageCorner ShowTutorialMessageCenterLocalized(FieldTile tile, string key, string text)
 	{
-		throw new System.NotImplementedException();
+		var message = ShowTutorialMessageWaitLocalized(tile, key, text);
+		message.centred = true;
+		return message;
 	}
 
 	public BattleTutorialMessageArrow ShowTutorialMessageArrowLocalized(FieldTile tile, string key, string text, bool down = false)
 	{
-		throw new System.NotImplementedException();
+		var message = (BattleTutorialMessageArrow)ShowTutorialMessageLocalized(tutorialMessageArrowPrototype, InFront(tile), key, text, tile.transform);
+		message.down = down;
+		return message;
 	}
 
 	public BattleTutorialMessage ShowTutorialMessageLocalized(BattleTutorialMessage prototype, Vector3 position, string key, string text, Transform parent)
 	{
-		throw new System.NotImplementedException();
+		var message = Instantiate(prototype, position, Quaternion.identity);
+		message.transform.parent = parent;
+		message.SetLocalizedText(key, text);
+		return message;
+	}
+
+	// A tile's hints are drawn in front of it and of its stack.
+	private static Vector3 InFront(FieldTile tile)
+	{
+		var position = tile.transform.position;
+		position.z -= 10f;
+		return position;
 	}
 
 	public Chat OpenChat()
 	{
-		return Chat.Open();
+		var chat = Chat.Open();
+		chat.transform.parent = transform;
+		return chat;
 	}
 
+	/// <summary>
+	/// A copy of the creature as a stack of count on the tile, joining the player's army.
+	/// </summary>
 	public CreatureStack InstantiateCreature(Creature prototype, BattlePlayer player, FieldTile tile, int count)
 	{
-		throw new System.NotImplementedException();
+		return AddStack(Instantiate(prototype), player, tile, count);
+	}
+
+	private CreatureStack AddStack(Creature creature, BattlePlayer player, FieldTile tile, int count)
+	{
+		var stack = new GameObject(creature.name).AddComponent<CreatureStack>();
+		stack.transform.parent = transform;
+		creature.transform.parent = stack.transform;
+		creature.transform.localPosition = Vector3.zero;
+		stack.transform.position = tile.transform.position;
+		stack.creature = creature;
+		stack.count = count;
+		stack.tile = tile;
+		Join(stack, player);
+		return stack;
 	}
 
 	public Popup ShowInfo(string title, string description, PPTextureBundleBase bundle, string sprite)
 	{
-		throw new System.NotImplementedException();
+		var popup = AlertPopup.Create(0, description);
+		popup.SetTitle(title);
+		popup.SetImage(bundle, sprite);
+		popup.transform.parent = transform;
+		return popup;
+	}
+
+	/// <summary>
+	/// The field's touch on a tile while the user chooses: a move to an empty tile, an action on an
+	/// enemy's stack.
+	/// </summary>
+	public void TapTile(FieldTile tile)
+	{
+		if (!userInput || (tile.creature && tile.creature.player == currentPlayer))
+		{
+			return;
+		}
+		actionTile = tile;
+		playerAction = tile.creature ? BattleScenePlayerAction.Action : BattleScenePlayerAction.Move;
+	}
+
+	private bool userInput
+	{
+		get { return _waitingForUser && !userPlayer.currentSpellsPopup; }
+	}
+
+	private IEnumerator Start()
+	{
+		exitButton.Tap = OnExitTap;
+		specialButton.Tap = OnSpecialTap;
+		rageButton.Tap = OnRageTap;
+		yield return Run(script ? script.Configure() : null);
+
+		var go = new GameObject("UserPlayer");
+		go.transform.parent = transform;
+		userPlayer = Save.Current.Player.CreateBattlePlayer(go);
+		userPlayer.side = PlayerSide.Left;
+		go = new GameObject("CpuPlayer");
+		go.transform.parent = transform;
+		cpuPlayer = go.AddComponent<BattlePlayer>();
+		cpuPlayer.side = PlayerSide.Right;
+		// Stacks placed in the scene join the side of their tile (left of x = 0 is the user's).
+		foreach (var stack in GetComponentsInChildren<CreatureStack>())
+		{
+			Join(stack, stack.tile.transform.position.x < 0f ? userPlayer : cpuPlayer);
+		}
+		foreach (var slot in Save.Current.Player.AvailableArmy)
+		{
+			Place(slot.Creature, slot.Count, userPlayer);
+		}
+		if (DungeonSession.dungeon != null)
+		{
+			var set = DungeonSession.dungeon.EnemySets[DungeonSession.setIndex];
+			for (var i = 0; i < set.Creatures.Length; i++)
+			{
+				Place(CreatureMetadata.Find(set.Creatures[i]), set.Counts[i], cpuPlayer);
+			}
+			DungeonSession.dungeon = null;
+		}
+		yield return Run(script ? script.Show() : null);
+
+		while (userPlayer.aliveArmy.Count > 0 && cpuPlayer.aliveArmy.Count > 0)
+		{
+			// A round: every living stack in order of initiative (ties keep army order, user first).
+			var order = userPlayer.aliveArmy.Concat(cpuPlayer.aliveArmy).OrderByDescending(stack => stack.creature.metadata.initiative).ToList();
+			foreach (var stack in order)
+			{
+				if (!stack.isDead && userPlayer.aliveArmy.Count > 0 && cpuPlayer.aliveArmy.Count > 0)
+				{
+					yield return Turn(stack);
+				}
+			}
+		}
+		yield return End(userPlayer.aliveArmy.Count > 0);
+	}
+
+	private void Join(CreatureStack stack, BattlePlayer player)
+	{
+		stack.player = player;
+		stack.hitPoints = stack.creature.metadata.hitPoints;
+		stack.creature.stack = stack;
+		stack.tile.creature = stack;
+		player.totalArmy.Add(stack);
+	}
+
+	/// <summary>
+	/// A stack of the creature on the first free tile of the player's side, if one is left.
+	/// </summary>
+	private void Place(CreatureMetadata metadata, int count, BattlePlayer player)
+	{
+		var tile = System.Array.Find(GetComponentsInChildren<FieldTile>(), t => !t.creature && (t.transform.position.x < 0f) == (player.side == PlayerSide.Left));
+		if (tile)
+		{
+			var creature = new GameObject(metadata.name).AddComponent<Creature>();
+			creature.metadata = metadata;
+			creature.sprite = creature.gameObject.AddComponent<PPSprite>();
+			AddStack(creature, player, tile, count);
+		}
+	}
+
+	/// <summary>
+	/// Steps until the stack acts or ends its turn; a step whose action the tutorial clears at
+	/// SelectEnd starts over.
+	/// </summary>
+	private IEnumerator Turn(CreatureStack stack)
+	{
+		currentStack = stack;
+		currentPlayer = stack.player;
+		selectedSpell = null;
+		specialAction = null;
+		if (currentPlayer == userPlayer)
+		{
+			userPlayer.courage = Mathf.Min(userPlayer.courage + 1, userPlayer.maxCourage);
+		}
+		while (true)
+		{
+			playerAction = BattleScenePlayerAction.None;
+			actionTile = null;
+			yield return Raise(BattleTutorialPhase.SelectStart);
+			if (playerAction == BattleScenePlayerAction.None && currentPlayer == cpuPlayer)
+			{
+				playerAction = BattleScenePlayerAction.Action;
+				actionTile = userPlayer.aliveArmy[0].tile;
+			}
+			_waitingForUser = true;
+			while (playerAction == BattleScenePlayerAction.None)
+			{
+				yield return null;
+			}
+			_waitingForUser = false;
+			yield return Raise(BattleTutorialPhase.SelectEnd);
+			switch (playerAction)
+			{
+				case BattleScenePlayerAction.Move:
+					stack.tile.creature = null;
+					stack.tile = actionTile;
+					actionTile.creature = stack;
+					stack.transform.position = actionTile.transform.position;
+					break;
+				case BattleScenePlayerAction.SelectSpecial:
+					var actions = stack.creature.specialActions;
+					specialAction = actions.Length > 0 && !actions[0].isLocked ? actions[0] : null;
+					break;
+				case BattleScenePlayerAction.Action:
+					Act(stack, actionTile.creature);
+					yield break;
+				case BattleScenePlayerAction.EndTurn:
+					yield break;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Casts the chosen spell for its cost in courage, else attacks: the stack's count times a
+	/// roll in its damage range.
+	/// </summary>
+	private void Act(CreatureStack stack, CreatureStack target)
+	{
+		if (selectedSpell)
+		{
+			currentPlayer.courage -= selectedSpell.GetCost();
+			selectedSpell = null;
+			return;
+		}
+		var metadata = stack.creature.metadata;
+		target.Damage(stack.count * Random.Range(metadata.minDamage, metadata.maxDamage + 1));
+	}
+
+	// While the tutorial asks to wait on the phase, a frame passes and it is asked again.
+	private IEnumerator Raise(BattleTutorialPhase phase)
+	{
+		while (tutorial != null && tutorial.ProcessPhase(this, phase))
+		{
+			yield return null;
+		}
+	}
+
+	// A script step run in place; none takes no frame.
+	private IEnumerator Run(IEnumerator step)
+	{
+		if (step != null)
+		{
+			yield return step;
+		}
+	}
+
+	private IEnumerator End(bool win)
+	{
+		_ended = true;
+		_waitingForUser = false;
+		BattleResult.xp = 0;
+		BattleResult.goldMinus = 0;
+		BattleResult.goldPlus = 0;
+		BattleResult.isConfigured = false;
+		BattleResult.win = win;
+		yield return Run(script ? script.ConfigureBattleResult() : null);
+		Save.Current.Player.AddGold(BattleResult.goldPlus - BattleResult.goldMinus);
+		yield return Run(script ? script.End(win) : null);
+		if (!hideWinPopup)
+		{
+			var popup = AlertPopup.Create(0, Localization.GetMessage(win ? "Battle.Win" : "Battle.Lose"));
+			popup.transform.parent = transform;
+			while (popup)
+			{
+				yield return null;
+			}
+		}
+		yield return Run(script ? script.ReturnToWorldMap() : null);
+		SceneManager.LoadScene(string.IsNullOrEmpty(sceneToReturn) ? previousScene : sceneToReturn);
+	}
+
+	private void OnExitTap(PPButtonBase button)
+	{
+		if (!_ended)
+		{
+			StopAllCoroutines();
+			StartCoroutine(End(false));
+		}
+	}
+
+	private void OnSpecialTap(PPButtonBase button)
+	{
+		if (userInput)
+		{
+			playerAction = BattleScenePlayerAction.SelectSpecial;
+		}
+	}
+
+	/// <summary>
+	/// The spells popup with the user's spells and courage; a spell it selects is kept for the
+	/// next Action.
+	/// </summary>
+	private void OnRageTap(PPButtonBase button)
+	{
+		if (!userInput)
+		{
+			return;
+		}
+		var popup = Instantiate(spellsPopupPrototype);
+		popup.spells = userPlayer.availableSpells;
+		popup.currentMana = userPlayer.courage;
+		popup.maxMana = userPlayer.maxCourage;
+		popup.select = p => selectedSpell = p.selectedSpell;
+		userPlayer.currentSpellsPopup = popup;
+		StartCoroutine(Raise(BattleTutorialPhase.SpecialPopupStart));
 	}
 }

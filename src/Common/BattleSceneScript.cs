@@ -11,6 +11,9 @@ public static class BattleResult
 	public static bool win;
 }
 
+/// <summary>
+/// A battle scene's own steps; the scene runs them (a null routine takes no frame).
+/// </summary>
 public class BattleSceneScript : MonoBehaviour
 {
 	protected virtual IEnumerator OnConfigure()
@@ -41,5 +44,31 @@ public class BattleSceneScript : MonoBehaviour
 	protected virtual IEnumerator OnReturnToWorldMap()
 	{
 		return null;
+	}
+
+	// The steps are protected; BattleScene calls them through these.
+	internal IEnumerator Configure()
+	{
+		return OnConfigure();
+	}
+
+	internal IEnumerator ConfigureBattleResult()
+	{
+		return OnConfigureBattleResult();
+	}
+
+	internal IEnumerator Show()
+	{
+		return OnShow();
+	}
+
+	internal IEnumerator End(bool win)
+	{
+		return win ? OnWin() : OnLose();
+	}
+
+	internal IEnumerator ReturnToWorldMap()
+	{
+		return OnReturnToWorldMap();
 	}
 }

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public enum BattleTutorialPhase
 {
 	SelectStart,
@@ -14,6 +16,10 @@ public enum BattleTutorialCommand
 	SelectSpecial
 }
 
+/// <summary>
+/// A step of a tutorial: asked about each phase the scene raises; returns true while the scene
+/// must wait, sets done once the tutorial may go on.
+/// </summary>
 public abstract class BattleTutorialState
 {
 	public abstract bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done);
@@ -21,28 +27,105 @@ public abstract class BattleTutorialState
 
 public static class BattleTutorial
 {
+	// The scene's action for each BattleTutorialCommand, in its order.
+	private static readonly BattleScenePlayerAction[] Actions =
+	{
+		BattleScenePlayerAction.Move,
+		BattleScenePlayerAction.EndTurn,
+		BattleScenePlayerAction.Action,
+		BattleScenePlayerAction.SelectSpecial
+	};
+
 	public static BattleTutorialState SkipUntil(CreatureStack stack, BattleTutorialPhase phase = BattleTutorialPhase.SelectStart)
 	{
-		throw new System.NotImplementedException();
+		return new UntilState { stack = stack, phase = phase, skip = true };
 	}
 
 	public static BattleTutorialState WaitUntil(CreatureStack stack, BattleTutorialPhase phase)
 	{
-		throw new System.NotImplementedException();
+		return new UntilState { stack = stack, phase = phase };
 	}
 
 	public static BattleTutorialState Command(BattleTutorialCommand command, FieldTile tile = null)
 	{
-		throw new System.NotImplementedException();
+		return new CommandState { action = Actions[(int)command], tile = tile };
 	}
 
 	public static BattleTutorialState WaitForUser(BattleTutorialCommand command, FieldTile tile, bool exclusive)
 	{
-		throw new System.NotImplementedException();
+		return new WaitForUserState { action = Actions[(int)command], tile = tile, exclusive = exclusive };
 	}
 
 	public static BattleTutorialState Wait(float seconds)
 	{
-		throw new System.NotImplementedException();
+		return new WaitState { until = Time.time + seconds };
+	}
+
+	private class UntilState : BattleTutorialState
+	{
+		public CreatureStack stack;
+		public BattleTutorialPhase phase;
+		public bool skip;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = phase == this.phase && scene.currentStack == stack;
+			if (skip && phase == BattleTutorialPhase.SelectStart && scene.currentStack != stack)
+			{
+				scene.playerAction = BattleScenePlayerAction.EndTurn;
+			}
+			return false;
+		}
+	}
+
+	private class CommandState : BattleTutorialState
+	{
+		public BattleScenePlayerAction action;
+		public FieldTile tile;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			// An action a command already set in this phase is taken first; this one waits for the
+			// next SelectStart.
+			done = phase == BattleTutorialPhase.SelectStart && scene.playerAction == BattleScenePlayerAction.None;
+			if (done)
+			{
+				scene.playerAction = action;
+				scene.actionTile = tile;
+			}
+			return false;
+		}
+	}
+
+	private class WaitForUserState : BattleTutorialState
+	{
+		public BattleScenePlayerAction action;
+		public FieldTile tile;
+		public bool exclusive;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = false;
+			if (phase == BattleTutorialPhase.SelectEnd)
+			{
+				done = scene.playerAction == action && (tile == null || scene.actionTile == tile);
+				if (!done && exclusive)
+				{
+					scene.playerAction = BattleScenePlayerAction.None;
+				}
+			}
+			return false;
+		}
+	}
+
+	private class WaitState : BattleTutorialState
+	{
+		public float until;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = Time.time >= until;
+			return !done;
+		}
 	}
 }

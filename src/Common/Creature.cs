@@ -10,7 +10,7 @@ public class Creature : MonoBehaviour
 {
 	public CreatureMetadata metadata;
 	public PPSprite sprite;
-	public SpecialAction[] specialActions;
+	public SpecialAction[] specialActions = new SpecialAction[0];
 
 	public CreatureStack stack { get; set; }
 }

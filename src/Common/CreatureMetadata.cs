@@ -7,6 +7,8 @@ using UnityEngine;
 public class CreatureMetadata : MonoBehaviour
 {
 	public string className;
+	public string title;
+	public string description;
 	public int cost;
 	public int leadership;
 	public int maxCreatures;

@@ -7,8 +7,6 @@ using UnityEngine;
 public class Item : MonoBehaviour
 {
 	public ItemSlot slot;
-	public int cost;
-	public string icon;
 	public ItemAttributeBonus[] attributeBonuses;
 
 	/// <summary>

@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class LoaderMain : MonoBehaviour
 {
-	[SerializeField] protected Camera camera;
-	[SerializeField] protected PPBackground background;
+	public Camera camera;
+	public PPBackground background;
 
 	private void Start()
 	{

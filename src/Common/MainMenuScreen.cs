@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class MainMenuScreen : MonoBehaviour
 {
-	[SerializeField] protected PPBackground background;
-	[SerializeField] protected PPButtonBase settingsButton;
+	public PPBackground background;
+	public PPButtonBase settingsButton;
 
 	private void Start()
 	{

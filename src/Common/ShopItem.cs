@@ -1,4 +1,5 @@
 using System.Collections;
+using Braveland.GameData;
 using LitJson;
 using UnityEngine;
 
@@ -14,82 +15,98 @@ public class ShopItemIconInfo
 	public PPTextureBundleBase bundle;
 }
 
+/// <summary>
+/// One slot of a shop; its state is an object in the save's variables, keyed by shop and slot name.
+/// </summary>
 public class ShopItem : MonoBehaviour
 {
-	[SerializeField] protected int startAmount;
+	public int startAmount;
 
 	protected JObject config
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return configW; }
 	}
 
 	protected JObject configW
 	{
-		get { throw new System.NotImplementedException(); }
+		get
+		{
+			var data = Save.Current.Variables.Data;
+			var key = shop.name + "/" + name;
+			JValue slot;
+			if (!data.TryGetValue(key, out slot))
+			{
+				data[key] = slot = new JObject();
+			}
+			return (JObject)slot;
+		}
 	}
 
+	// Slots sit directly under their shop.
 	protected Shop shop
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return transform.parent.GetComponent<Shop>(); }
 	}
 
 	public virtual int amount
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return config.Int("amount"); }
 	}
 
 	public virtual bool isSoldOut
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return amount == 0; }
 	}
 
 	public virtual bool hasAmountLabel
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return false; }
 	}
 
 	public virtual void DecreaseAmount(int value)
 	{
-		throw new System.NotImplementedException();
+		configW["amount"] = config.Int("amount") - value;
 	}
 
 	public virtual void Activate()
 	{
-		throw new System.NotImplementedException();
 	}
 
 	public virtual ShopItemIconInfo GetIcon()
 	{
-		throw new System.NotImplementedException();
+		return new ShopItemIconInfo();
 	}
 
 	public virtual string GetComment()
 	{
-		throw new System.NotImplementedException();
+		return null;
 	}
 
 	public virtual int GetCost()
 	{
-		throw new System.NotImplementedException();
+		return 0;
 	}
 
 	public virtual bool CanBeBought()
 	{
-		throw new System.NotImplementedException();
+		return !isSoldOut;
 	}
 
 	public virtual IEnumerator Buy()
 	{
-		throw new System.NotImplementedException();
+		Save.Current.Player.SpendGold(GetCost());
+		DecreaseAmount(1);
+		Save.Current.Store();
+		yield break;
 	}
 
 	public virtual bool HasHint()
 	{
-		throw new System.NotImplementedException();
+		return false;
 	}
 
 	public virtual IEnumerator ShowHint()
 	{
-		throw new System.NotImplementedException();
+		yield break;
 	}
 }

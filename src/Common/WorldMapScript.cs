@@ -9,8 +9,8 @@ public class WorldMapScript : MonoBehaviour
 	public IEnumerator AddItem(Item item, string text)
 	{
 		Save.Current.Player.Items.Add(item);
-		// Items name their icon only.
-		return WorldMap.current.ShowReward(text, null, item.icon);
+		// The item's picture is the sprite of its name.
+		return WorldMap.current.ShowReward(text, null, item.name);
 	}
 
 	public IEnumerator JoinCommon(string creature, int count, string text)

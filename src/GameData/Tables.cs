@@ -17,11 +17,7 @@ namespace Braveland.Book3.GameData
 			new[] { 0, 30, 40, 50, 60, 70, 85, 100, 115, 130, 150, 170, 190, 215, 240, 270 },
 			leadership => new LevelInfo { Leadership = leadership });
 
-		public static DifficultyInfo[] Difficulties = {
-			new DifficultyInfo { Name = "Easy" },
-			new DifficultyInfo { Name = "Normal" },
-			new DifficultyInfo { Name = "Hard" },
-		};
+		public static DifficultyInfo[] Difficulties = { new DifficultyInfo(), new DifficultyInfo(), new DifficultyInfo() };
 
 		public static ItemSlot[] ItemSlots = {
 			ItemSlot.Weapon, ItemSlot.Armor, ItemSlot.Head, ItemSlot.Boots, ItemSlot.Ring, ItemSlot.Amulet

@@ -20,7 +20,7 @@ public class SingletonBehaviour<T> : MonoBehaviour where T : SingletonBehaviour<
 	}
 }
 
-// Made on first use (a new object carrying T), made again once the old one is destroyed.
+// Made on first use (a new object carrying T, kept across scene loads), made again once the old one is destroyed.
 public class GlobalSingleton<T> : MonoBehaviour where T : GlobalSingleton<T>
 {
 	private static T _current;
@@ -32,6 +32,7 @@ public class GlobalSingleton<T> : MonoBehaviour where T : GlobalSingleton<T>
 			if (!_current)
 			{
 				_current = new GameObject(typeof(T).Name).AddComponent<T>();
+				DontDestroyOnLoad(_current.gameObject);
 			}
 			return _current;
 		}

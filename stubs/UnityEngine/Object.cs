@@ -77,6 +77,20 @@ namespace UnityEngine
 			}
 		}
 
+		// The first live active component of type T, as in Unity.
+		public static T FindObjectOfType<T>() where T : Component
+		{
+			foreach (var g in Host.objects)
+			{
+				var c = g.activeInHierarchy ? g.GetComponent<T>() : null;
+				if (c)
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+
 		// Scene loads keep the object's root (Host.Reset does not).
 		public static void DontDestroyOnLoad(Object target)
 		{

@@ -2,6 +2,5 @@ namespace Braveland.GameData
 {
 	public class DifficultyInfo
 	{
-		public string Name;
 	}
 }

@@ -128,22 +128,6 @@ namespace Braveland.GameData
 		}
 
 		/// <summary>
-		/// Puts the item into the slot; null empties it.
-		/// </summary>
-		public void EquipItem(ItemSlot slot, Item item)
-		{
-			if (item == null)
-			{
-				equippedItems.Remove(slot);
-			}
-			else
-			{
-				equippedItems[slot] = item;
-			}
-			equippedItemsDirty = true;
-		}
-
-		/// <summary>
 		/// Raises the level unless it is the top of the level table.
 		/// </summary>
 		protected bool BeginLevelUp()

@@ -3,7 +3,6 @@ namespace Braveland.GameData
 	public enum PlayerAttribute
 	{
 		Leadership,
-		Attack,
-		Defense
+		Attack
 	}
 }

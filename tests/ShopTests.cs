@@ -1,0 +1,130 @@
+using Braveland.Book3;
+using Braveland.GameData;
+using UnityEngine;
+using Xunit;
+
+namespace Braveland.Tests
+{
+	public class ShopTests : GameTest
+	{
+		private static Player Hero
+		{
+			get { return Save.Current.Player; }
+		}
+
+		// A shop as a host builds it, one creature slot per name; Start runs on the next frame.
+		private static CreaturePoolShopItem[] OpenShop(params string[] slots)
+		{
+			var shop = new GameObject("Shop").AddComponent<Shop>();
+			var items = new CreaturePoolShopItem[slots.Length];
+			for (var i = 0; i < slots.Length; i++)
+			{
+				var go = new GameObject(slots[i]);
+				go.transform.parent = shop.transform;
+				items[i] = go.AddComponent<CreaturePoolShopItem>();
+				items[i].creature = CreatureMetadata.Find("Pirate");
+				items[i].startAmount = 3;
+			}
+			Host.RunFrame();
+			return items;
+		}
+
+		private static void Tap(ShopItem item)
+		{
+			item.transform.parent.GetComponent<Shop>().Tap(item);
+		}
+
+		[Fact]
+		public void BuyingACreatureAndReadingItsInfo()
+		{
+			Hero.AddCreatures(CreatureMetadata.Find("Pirate"), 1);
+			var item = OpenShop("Pirate")[0];
+			var shop = item.transform.parent.GetComponent<Shop>();
+			Assert.Equal(3, item.amount);
+			Assert.Equal("<color=#fff>1</color>/6", item.GetComment());
+			Assert.Equal("icon_pirate", item.GetIcon().sprite);
+
+			shop.Tap(item);
+			Assert.Equal(2, Hero.AvailableArmy[0].Count);
+			Assert.Equal(60, Hero.Gold);
+			Assert.Equal(2, item.amount);
+
+			shop.TapHint(item);
+			var popup = Object.FindObjectOfType<AlertPopup>();
+			Assert.Equal("Pirate", popup.titleMesh.text);
+			Assert.Equal("A sturdy fighter of the crew.", popup.textMesh.text);
+			Assert.True(Host.RunUntil(() => popup.isReady));
+			shop.Tap(item);
+			Assert.Equal(2, Hero.AvailableArmy[0].Count);
+			popup.okButton.UserTap();
+			Assert.True(Host.RunUntil(() => !popup));
+			shop.Tap(item);
+			Assert.Equal(3, Hero.AvailableArmy[0].Count);
+
+			Save.Reload();
+			Assert.Equal(20, Hero.Gold);
+			Assert.Equal(3, Hero.AvailableArmy[0].Count);
+			Assert.Equal(2, Braveland.Book3.GameData.Progress.Current.GetCreaturePool("pirate").Int("sold"));
+		}
+
+		[Fact]
+		public void StockIsThePoolLessWhatWasSoldAddedOncePerSlot()
+		{
+			var pool = Braveland.Book3.GameData.Progress.Current.GetCreaturePool("pirate");
+			var first = new GameObject("Shop").AddComponent<Shop>();
+			var never = new GameObject("Pirate").AddComponent<CreaturePoolShopItem>();
+			never.transform.parent = first.transform;
+			never.creature = CreatureMetadata.Find("Pirate");
+			Assert.Equal(0, never.amount);
+			Assert.False(never.isSoldOut);
+			Object.Destroy(first.gameObject);
+
+			var items = OpenShop("Pirate", "Pirate2");
+			Assert.Equal(6, items[0].amount);
+			Assert.Equal(0, items[0].amountIncrease);
+			Assert.False(items[0].isSoldOut);
+
+			items[0].ResetAmountIncrease();
+			OpenShop("Pirate", "Pirate3");
+			Assert.Equal(9, items[0].amount);
+			Assert.Equal(3, items[0].amountIncrease);
+
+			pool["sold"] = 12;
+			Assert.Equal(0, items[0].amount);
+			Assert.True(items[0].isSoldOut);
+		}
+
+		[Fact]
+		public void BuyingNeedsTheCreatureInTheArmyGoldAndRoomUnderTheCap()
+		{
+			var item = OpenShop("Pirate")[0];
+			Assert.False(item.isUnlocked);
+			Assert.False(item.HasHint());
+			Tap(item);
+			Assert.Empty(Hero.AvailableArmy);
+
+			Hero.AddCreatures(CreatureMetadata.Find("Pirate"), 5);
+			Tap(item);
+			Assert.Equal(5, Hero.AvailableArmy[0].Count);
+			item = OpenShop("Pirate")[0];
+			Hero.AvailableArmy.Clear();
+			item.Activate();
+			Assert.True(item.isUnlocked);
+			Hero.AddCreatures(CreatureMetadata.Find("Pirate"), 5);
+
+			Hero.Gold = 39;
+			Tap(item);
+			Assert.Equal(5, Hero.AvailableArmy[0].Count);
+			Hero.Gold = 40;
+			Tap(item);
+			Assert.Equal(6, Hero.AvailableArmy[0].Count);
+			Assert.Equal("<color=#6f6>6</color>/6", item.GetComment());
+
+			// Buying at the cap is refused and costs nothing.
+			Hero.Gold = 100;
+			Tap(item);
+			Assert.Equal(6, Hero.AvailableArmy[0].Count);
+			Assert.Equal(100, Hero.Gold);
+		}
+	}
+}
