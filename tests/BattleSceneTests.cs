@@ -134,5 +134,126 @@ namespace Braveland.Tests
 			Assert.True(closed);
 			Assert.Null(scene.selectedSpell);
 		}
+
+		[Fact]
+		public void Turns_GoByInitiative_AndAVetoedStepStartsOver()
+		{
+			var set = new DungeonInfo.EnemySet { Creatures = new[] { "Ghost", "Shipboy" }, Counts = new[] { 1, 3 } };
+			DungeonSession.dungeon = new DungeonInfo { EnemySets = new[] { set } };
+			DungeonSession.setIndex = 0;
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 2);
+			var tiles = new[] { host.Tile(-100), host.Tile(100), host.Tile(200) };
+			var free = host.Tile(-200);
+			var recorder = scene.gameObject.AddComponent<Recorder>();
+			scene.tutorial = recorder;
+			Host.RunFrame();
+			Assert.Null(DungeonSession.dungeon);
+			Assert.Equal(new[] { "archer", "ghost", "shipboy" }, tiles.Select(tile => tile.creature.creature.metadata.className));
+			Assert.Equal(3, tiles[2].creature.count);
+
+			scene.TapTile(free);
+			Host.RunFrame();
+			Assert.Equal(tiles[0], scene.currentStack.tile);
+			scene.TapTile(free);
+			Host.RunFrame();
+			Assert.Equal(free, scene.currentStack.tile);
+			Assert.Null(tiles[0].creature);
+			scene.TapTile(tiles[1]);
+			Host.RunFrame();
+			Assert.Equal("ghost.SelectStart ghost.SelectEnd archer.SelectStart archer.SelectEnd archer.SelectStart archer.SelectEnd archer.SelectStart archer.SelectEnd " +
+				"shipboy.SelectStart shipboy.SelectEnd ghost.SelectStart ghost.SelectEnd archer.SelectStart ", recorder.log);
+		}
+
+		[Fact]
+		public void Attacks_TakeHitPointsUntilTheStackDies_AndCourageGrowsEachUserTurn()
+		{
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 2);
+			var shipboys = host.Stack("Shipboy", 3, host.Tile(100));
+			host.Tile(-100);
+			Host.RunFrame();
+			Assert.Equal(4, scene.userPlayer.courage);
+			scene.TapTile(shipboys.tile);
+			Host.RunFrame();
+			var lost = 24 - (shipboys.count - 1) * 8 - shipboys.hitPoints;
+			Assert.InRange(lost, 2 * 2, 2 * 5);
+			Assert.InRange(shipboys.hitPoints, 1, 8);
+			Assert.Equal(5, scene.userPlayer.courage);
+
+			scene.userPlayer.courage = scene.userPlayer.maxCourage;
+			var tile = shipboys.tile;
+			Host.RunUntil(() => { scene.TapTile(tile); return shipboys.isDead; });
+			Assert.Null(tile.creature);
+			Assert.Empty(scene.cpuPlayer.aliveArmy);
+			Assert.Equal(20, scene.userPlayer.courage);
+			Assert.True(BattleResult.win);
+		}
+
+		[Fact]
+		public void Exit_LosesTheBattle_ChangesGoldAndReturnsToThePreviousScene()
+		{
+			SceneManager.Register("worldmap", () => { });
+			BattleScene.previousScene = "worldmap";
+			var script = scene.gameObject.AddComponent<GoldScript>();
+			scene.script = script;
+			host.Stack("Pirate", 1, host.Tile(-100));
+			host.Stack("Ghost", 1, host.Tile(100));
+			Host.RunFrame();
+			scene.exitButton.UserTap();
+			var popup = (AlertPopup)scene.GetComponentInChildren<AlertPopup>();
+			Assert.Equal(Localization.GetMessage("Battle.Lose"), popup.textMesh.text);
+			Assert.Equal("lose", script.end);
+			Assert.False(BattleResult.win);
+			Assert.Equal(100 + 30 - 5, Save.Current.Player.Gold);
+			Host.RunUntil(() => popup.isReady);
+			popup.okButton.UserTap();
+			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "worldmap"));
+		}
+
+		private class GoldScript : BattleSceneScript
+		{
+			public string end;
+
+			protected override IEnumerator OnConfigureBattleResult()
+			{
+				BattleResult.goldPlus = 30;
+				BattleResult.goldMinus = 5;
+				return null;
+			}
+
+			protected override IEnumerator OnLose()
+			{
+				end = "lose";
+				return null;
+			}
+		}
+
+		// Logs each phase with the current stack; vetoes the first move.
+		private class Recorder : BattleTutorialLogic
+		{
+			public string log = "";
+			private bool vetoed;
+
+			public override IEnumerator<BattleTutorialState> Logic()
+			{
+				yield return new State { owner = this };
+			}
+
+			private class State : BattleTutorialState
+			{
+				public Recorder owner;
+
+				public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+				{
+					owner.log += scene.currentStack.creature.metadata.className + "." + phase + " ";
+					if (phase == BattleTutorialPhase.SelectEnd && scene.playerAction == BattleScenePlayerAction.Move && !owner.vetoed)
+					{
+						owner.vetoed = true;
+						scene.playerAction = BattleScenePlayerAction.None;
+					}
+					done = false;
+					return false;
+				}
+			}
+		}
 	}
 }

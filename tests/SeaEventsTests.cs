@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Player = Braveland.Book3.GameData.Player;
+using Progress = Braveland.Book3.GameData.Progress;
 
 namespace Braveland.Tests
 {
@@ -33,6 +34,171 @@ namespace Braveland.Tests
 			SceneManager.LoadScene("b3_sea");
 		}
 
+		[Fact]
+		public void FireEvent_PlaysAnotherEncounterAndSavesIt()
+		{
+			Vars["sea"] = 0;
+			Random.InitState(1);
+			var shown = Play(SeaRandomEvents.FireEvent(map, "sea"), 0);
+			Assert.Equal(new[] { "sea_event" }, AchievementManager.reported);
+			Assert.Equal(M("B3Chat.Chest.7") + "|chest", shown[^1]);
+			Save.Reload();
+			Assert.Equal(70, Hero.Gold);
+			Assert.Equal(1, Vars.Int("sea"));
+		}
+
+		[Fact]
+		public void ShipBattle_ConfiguresTheDungeonAndLoadsTheBattle()
+		{
+			map.FindEvent("g_utility", "Bandits").configW["lastSetIndex"] = 0;
+			var seed = 6000;
+			var shown = Play(Fire(3, ref seed), 1);
+			// Declined, the bandits attack anyway.
+			Assert.Equal(M("B3Chat.Ship.33"), shown[2]);
+			Assert.Equal("b3_sea_random", SceneManager.GetActiveScene().name);
+			Assert.Equal(("g_utility", "Bandits", (string)null), (BattleScene.missionNode, BattleScene.missionEvent, BattleScene.checkpoint));
+			Assert.Same(Tables.Dungeons[4], DungeonSession.dungeon);
+			Assert.Equal(1, DungeonSession.setIndex);
+		}
+
+		[Fact]
+		public void ConfigureDungeonBattle_AvoidsTheLastSetWhenAnotherExists()
+		{
+			var config = new JObject();
+			config["lastSetIndex"] = 1;
+			for (var i = 0; i < 20; i++)
+			{
+				DungeonBattleEvent.ConfigureDungeonBattle(3, config);
+				Assert.Equal(0, DungeonSession.setIndex);
+			}
+			config["lastSetIndex"] = 0;
+			DungeonBattleEvent.ConfigureDungeonBattle(0, config);
+			Assert.Equal(0, DungeonSession.setIndex);
+		}
+
+		[Fact]
+		public void MapBackFromBattle_HandsTheWinToItsEvent()
+		{
+			BattleScene.missionNode = "g_utility";
+			BattleScene.missionEvent = "Kingdom";
+			BattleResult.win = true;
+			DungeonSession.setIndex = 1;
+			SceneManager.LoadScene("b3_sea");
+			var shown = Play(null);
+			Assert.Equal(new[] { M("B3Chat.CommonBattle.3"), M("B3Chat.CommonBattle.4") }, shown);
+			Assert.Equal(1, Vars.Int("sea_battle_count"));
+			Assert.Equal(1, map.FindEvent("g_utility", "Kingdom").config.Int("lastSetIndex"));
+			Assert.Null(BattleScene.missionNode);
+		}
+
+		[Fact]
+		public void ProcessNotification_LostBattleIsNotCounted()
+		{
+			var ghosts = (SeaBattleUtilityEvent)map.FindEvent("g_utility", "Ghosts");
+			var shown = Play(SeaRandomEvents.ProcessNotification(ghosts, JValue.Parse("{\"win\":false}")));
+			Assert.Equal(new[] { M("B3Chat.GhostsBattle.1"), M("B3Chat.GhostsBattle.2") }, shown);
+			Assert.Equal(0, Vars.Int("sea_battle_count"));
+			Assert.False(ghosts.config.ContainsKey("lastSetIndex"));
+		}
+
+		[Fact]
+		public void WonGhostBattles_PossessedJoinsFirstAndOnceArtefactOnce()
+		{
+			Hero.AddCreatures(CreatureMetadata.Find("Possessed"), 1);
+			var ghosts = (SeaBattleUtilityEvent)map.FindEvent("g_utility", "Ghosts");
+			var lines = new List<string>();
+			for (var i = 0; i < 12; i++)
+			{
+				lines.AddRange(Play(SeaRandomEvents.ProcessNotification(ghosts, JValue.Parse("{\"win\":true}"))));
+			}
+			Assert.Equal(M("B3Chat.GhostsBattle.5"), lines[1]);
+			Assert.Single(lines, M("B3Chat.GhostsBattle.5"));
+			Assert.Equal(2, Hero.AvailableArmy[0].Count);
+			Assert.Single(lines, M("B3Chat.GhostsBattle.11"));
+			Assert.Contains(Progress.Current.GetGeneratedItem("sea_ghosts"), Hero.Items);
+			Assert.True(Hero.HasCurse);
+			Assert.Equal(12, Vars.Int("sea_battle_count"));
+		}
+
+		[Fact]
+		public void FireEvent_NeverRepeatsTheSavedPick()
+		{
+			var counts = new int[4];
+			for (var i = 0; i < 400; i++)
+			{
+				var previous = Vars.Int("sea", -1);
+				SeaRandomEvents.FireEvent(map, "sea");
+				Assert.NotEqual(previous, Vars.Int("sea"));
+				counts[Vars.Int("sea")]++;
+			}
+			Assert.All(counts, count => Assert.InRange(count, 70, 130));
+			SeaRandomEvents.FireEvent(map, "");
+			Assert.Single(Vars);
+		}
+
+		[Fact]
+		public void Stranger_ArtefactOnceRecruitBelowTheCap()
+		{
+			Hero.AddCreatures(CreatureMetadata.Find("Shipboy"), 19);
+			var seed = 0;
+			var lines = new List<string>();
+			for (var i = 0; i < 20; i++)
+			{
+				lines.AddRange(Play(Fire(0, ref seed), 0));
+			}
+			Assert.Single(lines, M("B3Chat.Stranger.7"));
+			Assert.Contains(Progress.Current.GetGeneratedItem("sea_stranger"), Hero.Items);
+			Assert.Single(lines, M("B3Chat.Stranger.10"));
+			Assert.Equal(20, Hero.AvailableArmy[0].Count);
+		}
+
+		[Fact]
+		public void Stranger_TheftTakesWhatThereIsUpTo300()
+		{
+			foreach (var gold in new[] { 120, 0 })
+			{
+				Hero.SetGold(gold);
+				var seed = 1000;
+				var shown = Play(Fire(0, ref seed), 0);
+				Assert.Equal(0, Hero.Gold);
+				Assert.Equal(gold > 0 ? string.Format(M("B3Chat.Stranger.16"), 120, M("B3Chat.Stranger.19")) : M("B3Chat.Stranger.15"), shown[^1]);
+			}
+		}
+
+		[Fact]
+		public void Ship_NoBattleFromFiveWinsOldManFromThirdMeetingOnce()
+		{
+			Vars["sea_battle_count"] = 5;
+			var seed = 0;
+			var lines = new List<string>();
+			for (var i = 0; i < 12; i++)
+			{
+				lines.AddRange(Play(Fire(3, ref seed), 0, 1));
+			}
+			Assert.Equal("b3_sea", SceneManager.GetActiveScene().name);
+			Assert.Equal(12, Vars.Int("sea_traders_met"));
+			Assert.Single(lines, M("B3Chat.Ship.14"));
+			Assert.True(lines.GetRange(0, lines.IndexOf(M("B3Chat.Ship.14"))).FindAll(l => l == M("B3Chat.Ship.6")).Count >= 2);
+		}
+
+		[Fact]
+		public void OldMan_SellsHisItemFor400()
+		{
+			Vars["sea_battle_count"] = 5;
+			foreach (var gold in new[] { 399, 400 })
+			{
+				Vars["sea_traders_met"] = 2;
+				Vars.Remove("sea_oldman_met");
+				Hero.SetGold(gold);
+				var seed = 0;
+				var shown = Play(Fire(3, ref seed), 0, 0);
+				Assert.Contains(M(gold < 400 ? "B3Chat.Ship.22" : "B3Chat.Ship.20"), shown);
+				Assert.Equal(gold % 400, Hero.Gold);
+			}
+			Assert.Contains(Progress.Current.GetGeneratedItem("sea_oldman"), Hero.Items);
+			Assert.Equal(new[] { "sea_event", "sea_event", "oldman_treasure" }, AchievementManager.reported.GetRange(AchievementManager.reported.Count - 3, 3));
+		}
+
 		// The host's sea map: the map with its script and the g_utility battle events.
 		void BuildMap()
 		{
@@ -54,8 +220,8 @@ namespace Braveland.Tests
 		{
 			while (true)
 			{
-				Random.InitState(seed++);
 				Vars.Remove("v");
+				Random.InitState(seed++);
 				var job = SeaRandomEvents.FireEvent(map, "v");
 				if (Vars.Int("v") == core)
 				{

@@ -58,6 +58,7 @@ namespace Braveland.Tests
 			Assert.Equal(2, Hero.AvailableArmy[0].Count);
 			popup.okButton.UserTap();
 			Assert.True(Host.RunUntil(() => !popup));
+			Host.RunFrame();
 			shop.Tap(item);
 			Assert.Equal(3, Hero.AvailableArmy[0].Count);
 

@@ -49,6 +49,7 @@ namespace Braveland.Tests
 			var message = Add<BattleTutorialMessage>("Message", assets);
 			message.gameObject.AddComponent<Made>();
 			message.opacityController = message.gameObject.AddComponent<PPOpacityController>();
+			message.textMesh = message.gameObject.AddComponent<PPTextMesh>();
 			Add<WorldMap>("Map", null).tutorialMessagePrototype = message;
 			var hero = Add<Popup>("Hero", assets);
 			hero.gameObject.AddComponent<PPOpacityController>();
@@ -163,6 +164,114 @@ namespace Braveland.Tests
 			popup.heroButton.UserTap();
 			Assert.True(Host.RunUntil(() => !popup));
 			Assert.True(Made.current.GetComponent<Popup>().isVisible);
+		}
+
+		[Fact]
+		public void FirstOpeningTeachesWithTwoMessagesAndBlocksTheHeaderUntilASlotIsTapped()
+		{
+			var popup = Open(1, "", tutorialDone: false);
+			var arrows = popup.tutorialArrows;
+			Assert.True(Host.RunUntil(() => popup.isReady));
+			Assert.Equal(Localization.GetMessage("Tutorial3.Skills.1"), Made.current.GetComponent<PPTextMesh>().text);
+			popup.okButton.UserTap();
+			popup.heroButton.UserTap();
+			Assert.True(Host.RunUntil(() => arrows[1].gameObject.activeInHierarchy));
+			var second = Made.current;
+			Assert.Equal(Localization.GetMessage("Tutorial3.Skills.2"), second.GetComponent<PPTextMesh>().text);
+			Assert.Same(second.transform, arrows[0].transform.parent);
+			var slot = Slots(popup)[0];
+			Assert.True(Host.RunUntil(() => slot.button.Tap != null));
+			Assert.True(popup);
+
+			slot.button.UserTap();
+			Assert.True(Host.RunUntil(() => !second && !arrows[0]));
+			Save.Reload();
+			Assert.Contains(SkillsPopup.TutorialId, Save.Current.Progress.completedTutorials);
+			popup.okButton.UserTap();
+			Assert.True(Host.RunUntil(() => !popup));
+			Assert.Null(Made.current);
+		}
+
+		[Fact]
+		public void TheEnabledCourageBranchLosesItsCoversOnce()
+		{
+			var popup = Open(1, "", "enableCourageBranch");
+			Host.RunFrame();
+			var slots = Slots(popup);
+			Assert.Equal(new[] { "zaglushka", "zaglushka" }, new[] { slots[4].icon.spriteName, slots[5].icon.spriteName });
+			Assert.Equal(0f, slots[4].cost.opacity);
+			Assert.True(Save.Current.Variables.Data.Bool(SkillsPopup.EnableCourageBranchAnimated));
+			Assert.True(Host.RunUntil(() => popup.isReady));
+			var cover = slots[4].transform.parent.GetComponentInChildren<Animator>();
+			Assert.True(cover);
+			Assert.True(Host.RunUntil(() => slots[4].cost.opacity == 1f && slots[5].cost.opacity == 1f));
+			Assert.False(cover);
+			Assert.Equal(new string[2], new[] { slots[4].icon.spriteName, slots[5].icon.spriteName });
+		}
+
+		// States in table order: A acquired, F locked for good, L locked by its variable, + available, - unavailable.
+		[Theory]
+		[InlineData("", "", "++--LL++")]
+		[InlineData("EnduranceGeneral", "", "AF++LL++")]
+		[InlineData("EnduranceHealth,EnduranceTough,PowerFury", "enableCourageBranch,enableCourageBranchAnimated", "FAAF++FA")]
+		public void SlotsShowTheirStateAndTheirTooltipsTellWhy(string skills, string variables, string states)
+		{
+			var popup = Open(1, skills, variables);
+			Assert.True(Host.RunUntil(() => popup.isReady));
+			var slots = Slots(popup);
+			for (var i = 0; i < slots.Length; i++)
+			{
+				var s = slots[i];
+				var state = s.isAcquired ? 'A' : s.isFinallyLocked ? 'F' : s.isLocked ? 'L' : s.isAvailable ? '+' : '-';
+				Assert.Equal(states[i], state);
+				Assert.Equal(state == 'A' ? "frame_gold" : state == 'F' || state == 'L' ? "zaglushka" : null, s.icon.spriteName);
+				Assert.Equal(state == '+' ? 1f : 0f, s.cost.opacity);
+				Assert.Equal(Tables.Skills[i].Cost.ToString(), s.costText.text);
+
+				s.button.UserTap();
+				Host.RunFrame();
+				if (state == 'F' || state == 'L')
+				{
+					Assert.Null(Made.current);
+					continue;
+				}
+				var reason = state == 'A' ? "AlreadyLearned" : state == '-' ? "PreviousRequired" : Tables.Skills[i].Cost > 1 ? "NotEnoughPoints" : null;
+				Assert.Equal(reason == null ? "" : Localization.GetMessage("PirateSkills." + reason), TooltipTexts()[3].text);
+				Assert.Equal(reason == null ? 1f : 0f, Made.current.GetComponentInChildren<PPSpriteButton>().OpacityController.opacity);
+			}
+		}
+
+		[Theory]
+		[InlineData(0, "", false, false)]
+		[InlineData(1, "PowerFury", false, false)]
+		[InlineData(1, "", true, false)]
+		[InlineData(1, "", false, true)]
+		public void NoTutorialWithoutPointsOrAfterSkillsOrWhenDoneOrTurnedOff(int points, string skills, bool done, bool off)
+		{
+			var popup = Open(points, skills, "", done, off);
+			Assert.True(Host.RunUntil(() => popup.isReady));
+			Assert.Null(Made.current);
+			Assert.True(popup.okButton.ShouldReceiveInput);
+		}
+
+		// Anchors lie left/right and below/above the middle by table order.
+		[Theory]
+		[InlineData(0, null, 1, 20, -250)]
+		[InlineData(6, null, -1, -20, -250)]
+		[InlineData(7, "tultip_1", -1, -252, -496)]
+		public void TooltipsTurnTowardTheMiddle(int slot, string sprite, float scaleX, float contentX, float areaX)
+		{
+			var popup = Open(5, "");
+			Assert.True(Host.RunUntil(() => popup.isReady));
+			Slots(popup)[slot].button.UserTap();
+			Host.RunFrame();
+			var image = Made.current.GetComponent<PPSprite>();
+			var area = Made.current.GetComponent<TouchLayerArea>().TouchArea;
+			Assert.Equal(sprite, image.spriteName);
+			Assert.Equal(new Vector2(scaleX, 1), image.scale);
+			Assert.Equal(contentX, Made.current.transform.GetChild(0).localPosition.x);
+			Assert.Equal(areaX, area.x);
+			Assert.Equal(image.GetSpriteArea(), area);
 		}
 	}
 }

@@ -12,7 +12,7 @@ public class Tooltip : MonoBehaviour
 	{
 		Configure();
 		var pos = transform.position;
-		Invert(pos.x > 0f, pos.y > 0f);
+		//x
 	}
 
 	public void Close()
