@@ -93,6 +93,12 @@ namespace Braveland.Tests
 			pool["sold"] = 12;
 			Assert.Equal(0, items[0].amount);
 			Assert.True(items[0].isSoldOut);
+
+			// A sold-out slot is not sold, though it is unlocked and under the cap.
+			Hero.AddCreatures(CreatureMetadata.Find("Pirate"), 1);
+			items[0].Activate();
+			Tap(items[0]);
+			Assert.Equal(1, Hero.AvailableArmy[0].Count);
 		}
 
 		[Fact]

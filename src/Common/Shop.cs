@@ -19,7 +19,7 @@ public class Shop : MonoBehaviour
 
 	public void Tap(ShopItem item)
 	{
-		if (!busy && item.CanBeBought() && Save.Current.Player.Gold >= item.GetCost())
+		if (!busy && !item.isSoldOut && item.CanBeBought() && Save.Current.Player.Gold >= item.GetCost())
 		{
 			StartCoroutine(Run(item.Buy()));
 		}
