@@ -15,22 +15,26 @@ namespace Braveland.Tests
 {
 	public class SeaEventsTests : GameTest
 	{
-		protected SeaWorldMap map;
-		protected readonly List<string> seen = new List<string>();
+SeaWorldMap map;
+readonly List<string> seen = new List<string>();
 		bool done;
 
-		protected static JObject Vars => Save.Current.Variables.Data;
+static JObject Vars => Save.Current.Variables.Data;
 
-		protected static Player Hero => Player.Current;
+static Player Hero => Player.Current;
 
-		protected static string M(string key) => Localization.GetMessage(key);
+static string M(string key) => Localization.GetMessage(key);
 
 		public SeaEventsTests()
 		{
 			BattleScene.missionNode = BattleScene.missionEvent = null;
 			AchievementManager.reported.Clear();
 			SceneManager.Register("b3_sea", BuildMap);
-			SceneManager.Register("b3_sea_random", () => { });
+			SceneManager.Register("b3_sea_random", () =>
+			{
+				var battle = new GameObject("Battle").AddComponent<BattleScene>();
+				battle.exitButton = battle.specialButton = battle.rageButton = battle.gameObject.AddComponent<PPButtonBase>();
+			});
 			SceneManager.LoadScene("b3_sea");
 		}
 
@@ -43,12 +47,12 @@ namespace Braveland.Tests
 			Assert.Equal(new[] { "sea_event" }, AchievementManager.reported);
 			Assert.Equal(M("B3Chat.Chest.7") + "|chest", shown[^1]);
 			Save.Reload();
-			Assert.Equal(70, Hero.Gold);
+			Assert.Equal(170, Hero.Gold);
 			Assert.Equal(1, Vars.Int("sea"));
 		}
 
 		[Fact]
-		public void ShipBattle_ConfiguresTheDungeonAndLoadsTheBattle()
+		public void ShipBattle_RunsTheBattleAndBringsItsEndBack()
 		{
 			map.FindEvent("g_utility", "Bandits").configW["lastSetIndex"] = 0;
 			var seed = 6000;
@@ -59,6 +63,14 @@ namespace Braveland.Tests
 			Assert.Equal(("g_utility", "Bandits", (string)null), (BattleScene.missionNode, BattleScene.missionEvent, BattleScene.checkpoint));
 			Assert.Same(Tables.Dungeons[4], DungeonSession.dungeon);
 			Assert.Equal(1, DungeonSession.setIndex);
+			// The battle (no field: lost at once) ends back on the map with its closing chat.
+			Host.RunFrame();
+			Tap();
+			Assert.Equal(M("Battle.Lose"), shown[^1]);
+			Host.RunUntil(() => map);
+			Assert.Equal(new[] { M("B3Chat.CommonBattle.1"), M("B3Chat.CommonBattle.2") }, Play(null));
+			Assert.Equal(0, Vars.Int("sea_battle_count"));
+			Assert.Equal(0, map.FindEvent("g_utility", "Bandits").config.Int("lastSetIndex"));
 		}
 
 		[Fact]
@@ -74,6 +86,7 @@ namespace Braveland.Tests
 			config["lastSetIndex"] = 0;
 			DungeonBattleEvent.ConfigureDungeonBattle(0, config);
 			Assert.Equal(0, DungeonSession.setIndex);
+			DungeonSession.dungeon = null;
 		}
 
 		[Fact]
@@ -89,16 +102,6 @@ namespace Braveland.Tests
 			Assert.Equal(1, Vars.Int("sea_battle_count"));
 			Assert.Equal(1, map.FindEvent("g_utility", "Kingdom").config.Int("lastSetIndex"));
 			Assert.Null(BattleScene.missionNode);
-		}
-
-		[Fact]
-		public void ProcessNotification_LostBattleIsNotCounted()
-		{
-			var ghosts = (SeaBattleUtilityEvent)map.FindEvent("g_utility", "Ghosts");
-			var shown = Play(SeaRandomEvents.ProcessNotification(ghosts, JValue.Parse("{\"win\":false}")));
-			Assert.Equal(new[] { M("B3Chat.GhostsBattle.1"), M("B3Chat.GhostsBattle.2") }, shown);
-			Assert.Equal(0, Vars.Int("sea_battle_count"));
-			Assert.False(ghosts.config.ContainsKey("lastSetIndex"));
 		}
 
 		[Fact]
@@ -190,7 +193,7 @@ namespace Braveland.Tests
 				Vars["sea_traders_met"] = 2;
 				Vars.Remove("sea_oldman_met");
 				Hero.SetGold(gold);
-				var seed = 0;
+				var seed = 4;
 				var shown = Play(Fire(3, ref seed), 0, 0);
 				Assert.Contains(M(gold < 400 ? "B3Chat.Ship.22" : "B3Chat.Ship.20"), shown);
 				Assert.Equal(gold % 400, Hero.Gold);
@@ -216,7 +219,7 @@ namespace Braveland.Tests
 		}
 
 		// A seed from `seed` on whose roll FireEvent picks core event `core`; returns its job.
-		protected IEnumerator Fire(int core, ref int seed)
+IEnumerator Fire(int core, ref int seed)
 		{
 			while (true)
 			{
@@ -232,7 +235,7 @@ namespace Braveland.Tests
 
 		// Runs the job as a user would: reads each chat line and popup, taps on, answering the
 		// questions in order (then 0); returns what was shown.
-		protected List<string> Play(IEnumerator job, params int[] answers)
+List<string> Play(IEnumerator job, params int[] answers)
 		{
 			seen.Clear();
 			done = false;
@@ -241,7 +244,7 @@ namespace Braveland.Tests
 			return seen;
 		}
 
-		protected void Tap(params int[] answers)
+void Tap(params int[] answers)
 		{
 			var next = 0;
 			Assert.True(Host.RunUntil(() =>

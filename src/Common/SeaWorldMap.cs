@@ -42,6 +42,7 @@ public class SeaWorldMap : WorldMap
 
 	public void LoadBattle(string scene)
 	{
+		BattleScene.previousScene = SceneManager.GetActiveScene().name;
 		SceneManager.LoadScene(scene);
 	}
 }
