@@ -1,14 +1,12 @@
 using System.Linq;
+using System.Reflection;
 using Braveland.Book3;
 using UnityEngine;
 
 namespace Braveland.Tests
 {
-	/// <summary>
-	/// Builds a battle scene in code as a host does: the scene with its buttons and a spells popup
-	/// prototype; tiles and stacks under it (x &lt; 0 is the user's side); prototypes under an
-	/// inactive holder. The scene starts at the next frame.
-	/// </summary>
+	// Builds a battle scene in code: buttons, a spells popup prototype, tiles and stacks under the
+	// scene (x < 0: the user's side), prototypes under an inactive holder. It starts next frame.
 	public class BattleHost
 	{
 		public readonly BattleScene scene;
@@ -26,39 +24,31 @@ namespace Braveland.Tests
 			var popup = Add<PirateSpellsPopup>(prefabs, "SpellsPopup");
 			popup.opacityController = popup.gameObject.AddComponent<PPOpacityController>();
 			var slot = Add<PirateSpellsPopupSpell>(prefabs, "Slot");
-			slot.opacityController = slot.gameObject.AddComponent<PPOpacityController>();
-			slot.cost = Add<TextMesh>(slot.transform, "Cost");
-			slot.icon = Add<PPSprite>(slot.transform, "Icon");
-			slot.button = Add<PPButtonBase>(slot.transform, "Button");
-			slot.helpButton = Add<PPButtonBase>(slot.transform, "Help");
+			var go = slot.gameObject;
+			slot.opacityController = go.AddComponent<PPOpacityController>();
+			slot.cost = go.AddComponent<TextMesh>();
+			slot.icon = go.AddComponent<PPSprite>();
+			slot.button = go.AddComponent<PPButtonBase>();
+			slot.helpButton = go.AddComponent<PPButtonBase>();
 			slot.button.ComponentReference = slot.helpButton.ComponentReference = slot;
 			var container = Add<Transform>(popup.transform, "Spells");
 			foreach (var name in new[] { "cannonshot", "rum", "lightning" })
 			{
 				Add<Transform>(container, name, container.childCount * 50f);
 			}
-			Set(popup, "_spellPrototype", slot);
-			Set(popup, "_spellLockedPrototype", Add<PPSprite>(prefabs, "Locked"));
-			Set(popup, "_closeButton", Add<PPButtonBase>(popup.transform, "Close"));
-			Set(popup, "_spellContainer", container);
-			Set(popup, "_rageValue", Add<TextMesh>(popup.transform, "Rage"));
+			// As the popup's prefab sets them.
+			void Set(string field, object value) => typeof(PirateSpellsPopup).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, value);
+			Set("_spellPrototype", slot);
+			Set("_spellLockedPrototype", Add<PPSprite>(prefabs, "Locked"));
+			Set("_closeButton", Add<PPButtonBase>(popup.transform, "Close"));
+			Set("_spellContainer", container);
+			Set("_rageValue", Add<TextMesh>(popup.transform, "Rage"));
 			scene.spellsPopupPrototype = popup;
-		}
-
-		public Chat chat
-		{
-			get { return scene.GetComponentInChildren<Chat>(); }
 		}
 
 		public FieldTile Tile(float x)
 		{
 			return Add<FieldTile>(scene.transform, "Tile" + x, x);
-		}
-
-		// A creature prototype made from its data ("Ghost").
-		public Creature Prototype(string name)
-		{
-			return Creature(prefabs, name);
 		}
 
 		// A stack placed in the scene before it starts.
@@ -84,13 +74,8 @@ namespace Braveland.Tests
 			return root.GetComponentsInChildren<T>().First(c => c.name == name);
 		}
 
-		// A private serialized field, as a prefab sets it.
-		public static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-		}
-
-		private static Creature Creature(Transform parent, string name)
+		// A creature from its data ("Ghost"); a prototype under prefabs.
+		public Creature Creature(Transform parent, string name)
 		{
 			var creature = Add<Creature>(parent, name);
 			creature.metadata = CreatureMetadata.Find(name);

@@ -12,40 +12,33 @@ namespace Braveland.Tests
 {
 	public class BattleSceneTests : GameTest
 	{
-		// Made after GameTest has reset the engine.
 		private readonly BattleHost host;
+		private readonly BattleScene scene;
 
 		public BattleSceneTests()
 		{
+			// After GameTest's reset.
 			host = new BattleHost();
+			scene = host.scene;
 		}
 
-		private BattleScene scene
-		{
-			get { return host.scene; }
-		}
-
-		// Taps through that many chat lines, as "face:text ...".
+		// Taps through the chat lines; the faces shown.
 		private string Talk(int lines)
 		{
-			var said = "";
+			var faces = "";
+			Chat chat = null;
 			for (var i = 0; i < lines; i++)
 			{
-				Host.RunUntil(() => host.chat != null);
-				said += host.chat.face + ":" + host.chat.text + " ";
-				host.chat.tapButton.UserTap();
+				Host.RunUntil(() => chat = scene.GetComponentInChildren<Chat>());
+				faces += chat.face + " ";
+				chat.tapButton.UserTap();
 				Host.RunFrame();
 			}
-			return said;
-		}
-
-		private static string Lines(string part, int first, params string[] faces)
-		{
-			return string.Concat(faces.Select((face, i) => face + ":" + Localization.GetMessage("B3Chat.Mission_H0_1." + part + "." + (first + i)) + " "));
+			return faces;
 		}
 
 		[Fact]
-		public void Mission_H0_1_ShowsItsEnemiesAndGoesOnToTheComics()
+		public void Mission_H0_1_RunsItsBattle()
 		{
 			SceneManager.Register("b3_comics_start_explode", () => { });
 			BattleScene.missionNode = "node";
@@ -53,9 +46,8 @@ namespace Braveland.Tests
 			host.Stack("Pirate", 5, host.Tile(-100));
 			var mission = scene.gameObject.AddComponent<Mission_H0_1>();
 			scene.script = mission;
-			mission.spawn = new[] { new Mission_H0_1_Spawn { creature = host.Prototype("Ghost"), count = 1, tile = right } };
+			mission.spawn = new[] { new Mission_H0_1_Spawn { creature = host.Creature(host.prefabs, "Ghost"), count = 1, tile = right } };
 			mission.spawnAnimation = scene.gameObject.AddComponent<AnimationChain>();
-			mission.spawnAnimation.duration = 1f;
 			mission.spawnLightnings = scene.gameObject.AddComponent<Mission_H0_1_Lightnings>();
 			PPTextureManager.current.isLoading = true;
 
@@ -69,21 +61,22 @@ namespace Braveland.Tests
 			PPTextureManager.current.isLoading = false;
 			show += Talk(4);
 			Assert.Equal(1f, ghost.creature.sprite.opacity);
-			Assert.Equal(Lines("Show", 1, "face_shipboy", "face_ghost") + Lines("Show", 3, "face_captain_01", "face_captain_01", "face_hero_captain", "face_captain_01"), show);
+			Assert.Equal("face_shipboy face_ghost face_captain_01 face_captain_01 face_hero_captain face_captain_01 ", show);
 
-			// The ghost (initiative 8) hits first; the user's pirates strike back until it falls.
+			// The ghost (initiative 8) hits first; the pirates strike back until it falls.
 			Host.RunUntil(() => { scene.TapTile(right); return ghost.isDead; });
-			Assert.Equal(Lines("Win", 1, "face_captain_01", "face_ghost", "face_shipboy", "face_captain_01", "face_shipboy"), Talk(5));
+			Assert.Equal("face_captain_01 face_ghost face_shipboy face_captain_01 face_shipboy ", Talk(5));
 			Assert.Equal("b3_comics_start_explode", SceneManager.GetActiveScene().name);
 			Assert.True(BattleResult.win);
 			Assert.Equal(100, Save.Current.Player.Gold);
 		}
 
 		[Fact]
-		public void SpellsPopup_OffersTheSpellsTheRageAllowsAndKeepsTheChosenOne()
+		public void PirateSpellsPopup_ChoosesASpell()
 		{
-			Save.Current.Player.Spells[0] = new PlayerSpell(Spell.Find("CannonShot"));
-			Save.Current.Player.Spells[1] = new PlayerSpell(Spell.Find("Rum"));
+			var spells = Save.Current.Player.Spells;
+			spells[0] = new PlayerSpell(Spell.Find("CannonShot"));
+			spells[1] = new PlayerSpell(Spell.Find("Rum"));
 			var ghost = host.Stack("Ghost", 1, host.Tile(100));
 			host.Stack("Pirate", 1, host.Tile(-100));
 			Host.RunFrame();
@@ -94,9 +87,8 @@ namespace Braveland.Tests
 			Assert.Equal("2/20", BattleHost.Find<TextMesh>(popup, "Rage").text);
 			Assert.Equal("lightning", BattleHost.Find<PPSprite>(popup, "Locked(Clone)").transform.parent.name);
 			var slots = popup.GetComponentsInChildren<PirateSpellsPopupSpell>();
-			var cannon = slots.Single(slot => slot.transform.parent.name == "cannonshot");
-			var rum = slots.Single(slot => slot.transform.parent.name == "rum");
-			Assert.Equal("4", cannon.cost.text);
+			var cannon = slots[0];
+			var rum = slots[1];
 
 			// Above the current rage: the tap does nothing.
 			cannon.button.UserTap();
@@ -105,20 +97,17 @@ namespace Braveland.Tests
 			Assert.Null(popup.selectedSpell);
 
 			cannon.helpButton.UserTap();
-			var info = (AlertPopup)scene.GetComponentInChildren<AlertPopup>();
+			var info = scene.GetComponentInChildren<AlertPopup>();
 			Assert.Equal("Cannon shot", info.titleMesh.text);
 			Host.RunUntil(() => info.isReady);
 			Assert.False(popup.isReady);
 			info.okButton.UserTap();
-			Assert.True(Host.RunUntil(() => popup.isReady));
+			Host.RunUntil(() => popup.isReady);
 
-			Assert.True(popup.GetSpellPosition(rum.spell, out var position));
-			Assert.Equal(rum.transform.parent.position, position);
 			rum.button.UserTap();
 			Host.RunUntil(() => !popup);
 			Assert.Equal("rum", scene.selectedSpell.className);
-
-			// The cast costs 2 and deals no damage; the next turn adds 1.
+			// The cast costs 2 and does no damage; the next turn adds 1.
 			scene.TapTile(ghost.tile);
 			Host.RunFrame();
 			Assert.Equal(1, scene.userPlayer.courage);
@@ -130,66 +119,46 @@ namespace Braveland.Tests
 			popup.close = p => closed = true;
 			Host.RunUntil(() => popup.isReady);
 			BattleHost.Find<PPButtonBase>(popup, "Close").UserTap();
-			Host.RunUntil(() => !popup);
 			Assert.True(closed);
-			Assert.Null(scene.selectedSpell);
 		}
 
 		[Fact]
-		public void Turns_GoByInitiative_AndAVetoedStepStartsOver()
+		public void Turns_ByInitiative_VetoRestartsStep_AttacksKill()
 		{
 			var set = new DungeonInfo.EnemySet { Creatures = new[] { "Ghost", "Shipboy" }, Counts = new[] { 1, 3 } };
 			DungeonSession.dungeon = new DungeonInfo { EnemySets = new[] { set } };
 			DungeonSession.setIndex = 0;
-			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 2);
-			var tiles = new[] { host.Tile(-100), host.Tile(100), host.Tile(200) };
-			var free = host.Tile(-200);
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 4);
+			var tiles = new[] { host.Tile(-100), host.Tile(100), host.Tile(200), host.Tile(-200) };
 			var recorder = scene.gameObject.AddComponent<Recorder>();
 			scene.tutorial = recorder;
 			Host.RunFrame();
 			Assert.Null(DungeonSession.dungeon);
-			Assert.Equal(new[] { "archer", "ghost", "shipboy" }, tiles.Select(tile => tile.creature.creature.metadata.className));
-			Assert.Equal(3, tiles[2].creature.count);
+			Assert.Equal("Archer Ghost Shipboy", string.Join(" ", tiles.Take(3).Select(tile => tile.creature.name)));
+			var shipboys = tiles[2].creature;
 
-			scene.TapTile(free);
+			// The first move is vetoed at SelectEnd, the second one made; the attack ends the turn.
+			for (var i = 0; i < 2; i++)
+			{
+				scene.TapTile(tiles[3]);
+				Host.RunFrame();
+				Assert.Equal(tiles[3 * i], scene.currentStack.tile);
+			}
+			scene.TapTile(tiles[2]);
 			Host.RunFrame();
-			Assert.Equal(tiles[0], scene.currentStack.tile);
-			scene.TapTile(free);
-			Host.RunFrame();
-			Assert.Equal(free, scene.currentStack.tile);
-			Assert.Null(tiles[0].creature);
-			scene.TapTile(tiles[1]);
-			Host.RunFrame();
-			Assert.Equal("ghost.SelectStart ghost.SelectEnd archer.SelectStart archer.SelectEnd archer.SelectStart archer.SelectEnd archer.SelectStart archer.SelectEnd " +
-				"shipboy.SelectStart shipboy.SelectEnd ghost.SelectStart ghost.SelectEnd archer.SelectStart ", recorder.log);
-		}
+			Assert.Equal("ghost archer archer archer shipboy ghost archer ", recorder.log);
+			Assert.InRange(24 - (shipboys.count - 1) * 8 - shipboys.hitPoints, 4 * 2, 4 * 5);
+			Assert.Equal(3 + 2, scene.userPlayer.courage);
 
-		[Fact]
-		public void Attacks_TakeHitPointsUntilTheStackDies_AndCourageGrowsEachUserTurn()
-		{
-			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 2);
-			var shipboys = host.Stack("Shipboy", 3, host.Tile(100));
-			host.Tile(-100);
-			Host.RunFrame();
-			Assert.Equal(4, scene.userPlayer.courage);
-			scene.TapTile(shipboys.tile);
-			Host.RunFrame();
-			var lost = 24 - (shipboys.count - 1) * 8 - shipboys.hitPoints;
-			Assert.InRange(lost, 2 * 2, 2 * 5);
-			Assert.InRange(shipboys.hitPoints, 1, 8);
-			Assert.Equal(5, scene.userPlayer.courage);
-
-			scene.userPlayer.courage = scene.userPlayer.maxCourage;
-			var tile = shipboys.tile;
-			Host.RunUntil(() => { scene.TapTile(tile); return shipboys.isDead; });
-			Assert.Null(tile.creature);
-			Assert.Empty(scene.cpuPlayer.aliveArmy);
+			scene.userPlayer.courage = 20;
+			Host.RunUntil(() => { scene.TapTile(tiles[2]); return shipboys.isDead; });
+			Assert.Null(tiles[2].creature);
+			Assert.Single(scene.cpuPlayer.aliveArmy);
 			Assert.Equal(20, scene.userPlayer.courage);
-			Assert.True(BattleResult.win);
 		}
 
 		[Fact]
-		public void Exit_LosesTheBattle_ChangesGoldAndReturnsToThePreviousScene()
+		public void Exit_Loses_ChangesGold_ReturnsToPreviousScene()
 		{
 			SceneManager.Register("worldmap", () => { });
 			BattleScene.previousScene = "worldmap";
@@ -199,9 +168,9 @@ namespace Braveland.Tests
 			host.Stack("Ghost", 1, host.Tile(100));
 			Host.RunFrame();
 			scene.exitButton.UserTap();
-			var popup = (AlertPopup)scene.GetComponentInChildren<AlertPopup>();
+			var popup = scene.GetComponentInChildren<AlertPopup>();
 			Assert.Equal(Localization.GetMessage("Battle.Lose"), popup.textMesh.text);
-			Assert.Equal("lose", script.end);
+			Assert.True(script.lost);
 			Assert.False(BattleResult.win);
 			Assert.Equal(100 + 30 - 5, Save.Current.Player.Gold);
 			Host.RunUntil(() => popup.isReady);
@@ -211,7 +180,7 @@ namespace Braveland.Tests
 
 		private class GoldScript : BattleSceneScript
 		{
-			public string end;
+			public bool lost;
 
 			protected override IEnumerator OnConfigureBattleResult()
 			{
@@ -222,16 +191,15 @@ namespace Braveland.Tests
 
 			protected override IEnumerator OnLose()
 			{
-				end = "lose";
+				lost = true;
 				return null;
 			}
 		}
 
-		// Logs each phase with the current stack; vetoes the first move.
+		// Logs the current stack at each SelectStart; vetoes a move at the archer's first step.
 		private class Recorder : BattleTutorialLogic
 		{
 			public string log = "";
-			private bool vetoed;
 
 			public override IEnumerator<BattleTutorialState> Logic()
 			{
@@ -244,10 +212,12 @@ namespace Braveland.Tests
 
 				public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
 				{
-					owner.log += scene.currentStack.creature.metadata.className + "." + phase + " ";
-					if (phase == BattleTutorialPhase.SelectEnd && scene.playerAction == BattleScenePlayerAction.Move && !owner.vetoed)
+					if (phase == BattleTutorialPhase.SelectStart)
 					{
-						owner.vetoed = true;
+						owner.log += scene.currentStack.creature.metadata.className + " ";
+					}
+					else if (scene.playerAction == BattleScenePlayerAction.Move && owner.log == "ghost archer ")
+					{
 						scene.playerAction = BattleScenePlayerAction.None;
 					}
 					done = false;

@@ -219,7 +219,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	/// <summary>
 	/// Steps until the stack acts or ends its turn; a step whose action the tutorial clears at
-	/// SelectEnd starts over.
+	/// SelectEnd, or in which a spell is chosen, starts over.
 	/// </summary>
 	private IEnumerator Turn(CreatureStack stack)
 	{
@@ -242,11 +242,16 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 				actionTile = userPlayer.aliveArmy[0].tile;
 			}
 			_waitingForUser = true;
-			while (playerAction == BattleScenePlayerAction.None)
+			while (_waitingForUser && playerAction == BattleScenePlayerAction.None)
 			{
 				yield return null;
 			}
 			_waitingForUser = false;
+			if (playerAction == BattleScenePlayerAction.None)
+			{
+				// A spell was chosen (OnSpellSelect).
+				continue;
+			}
 			yield return Raise(BattleTutorialPhase.SelectEnd);
 			switch (playerAction)
 			{
@@ -347,7 +352,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	/// <summary>
 	/// The spells popup with the user's spells and courage; a spell it selects is kept for the
-	/// next Action.
+	/// next Action, and the step starts over.
 	/// </summary>
 	private void OnRageTap(PPButtonBase button)
 	{
@@ -359,8 +364,14 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		popup.spells = userPlayer.availableSpells;
 		popup.currentMana = userPlayer.courage;
 		popup.maxMana = userPlayer.maxCourage;
-		popup.select = p => selectedSpell = p.selectedSpell;
+		popup.select = OnSpellSelect;
 		userPlayer.currentSpellsPopup = popup;
 		StartCoroutine(Raise(BattleTutorialPhase.SpecialPopupStart));
+	}
+
+	private void OnSpellSelect(PirateSpellsPopup popup)
+	{
+		selectedSpell = popup.selectedSpell;
+		_waitingForUser = false;
 	}
 }
