@@ -12,7 +12,7 @@ public class Tooltip : MonoBehaviour
 	{
 		Configure();
 		var pos = transform.position;
-		//x
+		Invert(pos.x > 0f, pos.y > 0f);
 	}
 
 	public void Close()
