@@ -29,17 +29,7 @@ public class ShopItem : MonoBehaviour
 
 	protected JObject configW
 	{
-		get
-		{
-			var data = Save.Current.Variables.Data;
-			var key = shop.name + "/" + name;
-			JValue slot;
-			if (!data.TryGetValue(key, out slot))
-			{
-				data[key] = slot = new JObject();
-			}
-			return (JObject)slot;
-		}
+		get { return Save.Current.Variables.GetObject(shop.name + "/" + name); }
 	}
 
 	// Slots sit directly under their shop.

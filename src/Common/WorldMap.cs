@@ -40,17 +40,7 @@ public class WorldMapEvent : MonoBehaviour
 	/// </summary>
 	public JObject configW
 	{
-		get
-		{
-			var data = Save.Current.Variables.Data;
-			var key = node.name + "." + name;
-			JValue value;
-			if (!data.TryGetValue(key, out value))
-			{
-				data[key] = value = new JObject();
-			}
-			return (JObject)value;
-		}
+		get { return Save.Current.Variables.GetObject(node.name + "." + name); }
 	}
 
 	/// <summary>
