@@ -61,6 +61,8 @@ public static class BattleTutorial
 		return new WaitState { until = Time.time + seconds };
 	}
 
+	// Done when the phase comes with the stack current; meanwhile a skipping one ends the turn of
+	// any other stack.
 	private class UntilState : BattleTutorialState
 	{
 		public CreatureStack stack;
@@ -102,11 +104,15 @@ public static class BattleTutorial
 		public BattleScenePlayerAction action;
 		public FieldTile tile;
 		public bool exclusive;
+		private bool _choosing;
 
+		// Judges only choices begun (at a SelectStart) while it waits: the one ending in the phase
+		// that made it current answered an earlier hint.
 		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
 		{
 			done = false;
-			if (phase == BattleTutorialPhase.SelectEnd)
+			_choosing |= phase == BattleTutorialPhase.SelectStart;
+			if (_choosing && phase == BattleTutorialPhase.SelectEnd)
 			{
 				done = scene.playerAction == action && (tile == null || scene.actionTile == tile);
 				if (!done && exclusive)
