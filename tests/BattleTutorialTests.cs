@@ -116,6 +116,30 @@ namespace Braveland.Tests
 		}
 
 		[Fact]
+		public void Tutorial1_EndsWithoutTheGhostHintsOnceTheGhostIsKilled()
+		{
+			var pirate = host.Stack("Pirate", 5, host.Tile(-100));
+			var ghost = host.Stack("Ghost", 1, host.Tile(100));
+			host.Stack("Ghost", 1, host.Tile(150));
+			var t = Tutorial<BattleTutorial1>();
+			t.pirate = pirate.creature;
+			t.pirateTarget = host.Tile(-50);
+			t.ghostTarget = host.Tile(50);
+			t.ghost = ghost;
+
+			Read(3);
+			Seen();
+			Tap(t.pirateTarget);
+			Read();
+			Seen();
+			ghost.hitPoints = 1;
+			Tap(ghost.tile);
+			Assert.True(ghost.isDead);
+			Assert.True(Host.RunUntil(() => scene.tutorial == null));
+			Assert.Equal(6, seen.Count);
+		}
+
+		[Fact]
 		public void Tutorial2_MovesTheNearEnemyThenLetsTheArcherShootOnlyIt()
 		{
 			host.Stack("Pirate", 3, host.Tile(-150));
@@ -254,7 +278,9 @@ namespace Braveland.Tests
 			Assert.Equal((false, A.EndTurn), raise(P.SelectStart, A.None));
 			Assert.Equal((false, A.None), raise(P.SelectEnd, A.Action));
 			scene.actionTile = tile;
-			Assert.Equal((true, A.Action), raise(P.SelectEnd, A.Action));
+			Assert.Equal((false, A.Action), raise(P.SelectEnd, A.Action));
+			// Done at the next phase, once the scene has carried the choice out.
+			Assert.Equal((true, A.None), raise(P.SelectStart, A.None));
 			Host.RunUntil(() => Time.time >= 1f);
 			Assert.False(steps.ProcessPhase(scene, P.SelectStart));
 			Assert.Null(scene.tutorial);

@@ -104,18 +104,16 @@ public static class BattleTutorial
 		public BattleScenePlayerAction action;
 		public FieldTile tile;
 		public bool exclusive;
-		private bool _choosing;
+		private bool _chosen;
 
-		// Judges only choices begun (at a SelectStart) while it waits: the one ending in the phase
-		// that made it current answered an earlier hint.
+		// A choice taken is done at the next phase, once the scene has carried it out.
 		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
 		{
-			done = false;
-			_choosing |= phase == BattleTutorialPhase.SelectStart;
-			if (_choosing && phase == BattleTutorialPhase.SelectEnd)
+			done = _chosen;
+			if (!done && phase == BattleTutorialPhase.SelectEnd)
 			{
-				done = scene.playerAction == action && (tile == null || scene.actionTile == tile);
-				if (!done && exclusive)
+				_chosen = scene.playerAction == action && (tile == null || scene.actionTile == tile);
+				if (!_chosen && exclusive)
 				{
 					scene.playerAction = BattleScenePlayerAction.None;
 				}
