@@ -100,6 +100,7 @@ namespace Braveland.Tests
 			Seen();
 			var arrow = last;
 			arrow.GetComponent<PPButtonBase>().UserTap();
+			Assert.True(arrow.GetComponent<Popup>().isReady);
 			Tap(host.Tile(-150));
 			Assert.Same(from, pirate.tile);
 			Tap(t.pirateTarget);
@@ -137,6 +138,29 @@ namespace Braveland.Tests
 			Assert.True(ghost.isDead);
 			Assert.True(Host.RunUntil(() => scene.tutorial == null));
 			Assert.Equal(6, seen.Count);
+		}
+
+		[Fact]
+		public void Tutorial1_EndsWithTheBattleWhenItsAttackWins()
+		{
+			var pirate = host.Stack("Pirate", 5, host.Tile(-100));
+			var ghost = host.Stack("Ghost", 1, host.Tile(100));
+			var t = Tutorial<BattleTutorial1>();
+			t.pirate = pirate.creature;
+			t.pirateTarget = host.Tile(-50);
+			t.ghostTarget = host.Tile(50);
+			t.ghost = ghost;
+
+			Read(3);
+			Seen();
+			Tap(t.pirateTarget);
+			Read();
+			Seen();
+			var arrow = last;
+			ghost.hitPoints = 1;
+			Tap(ghost.tile);
+			Assert.True(Host.RunUntil(() => !arrow));
+			Assert.Null(scene.tutorial);
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Braveland.Book3;
 using Braveland.GameData;
@@ -50,6 +51,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	private bool _waitingForUser;
 	private bool _ended;
+	private readonly List<BattleTutorialMessage> _messages = new List<BattleTutorialMessage>();
 
 	public BattleTutorialMessageCorner ShowTutorialMessageWaitLocalized(FieldTile tile, string key, string text)
 	{
@@ -75,6 +77,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		var message = Instantiate(prototype, position, Quaternion.identity);
 		message.transform.parent = parent;
 		message.SetLocalizedText(key, text);
+		_messages.Add(message);
 		return message;
 	}
 
@@ -312,6 +315,15 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	{
 		_ended = true;
 		_waitingForUser = false;
+		// The battle is over, and so is its tutorial with the hints it left open.
+		tutorial = null;
+		foreach (var message in _messages)
+		{
+			if (message)
+			{
+				message.Close();
+			}
+		}
 		BattleResult.xp = 0;
 		BattleResult.goldMinus = 0;
 		BattleResult.goldPlus = 0;
