@@ -37,16 +37,19 @@ namespace Braveland.Tests
 			return faces;
 		}
 
-		[Fact]
-		public void Mission_H0_1_RunsItsBattle()
+		// Won and lost, the battle ends with the same chat.
+		[Theory]
+		[InlineData(5, true)]
+		[InlineData(1, false)]
+		public void Mission_H0_1_RunsItsBattle(int pirates, bool win)
 		{
 			SceneManager.Register("b3_comics_start_explode", () => { });
 			BattleScene.missionNode = "node";
 			var right = host.Tile(100);
-			host.Stack("Pirate", 5, host.Tile(-100));
+			var pirate = host.Stack("Pirate", pirates, host.Tile(-100));
 			var mission = scene.gameObject.AddComponent<Mission_H0_1>();
 			scene.script = mission;
-			mission.spawn = new[] { new Mission_H0_1_Spawn { creature = host.Creature(host.prefabs, "Ghost"), count = 1, tile = right } };
+			mission.spawn = new[] { new Mission_H0_1_Spawn { creature = host.Creature(host.prefabs, "Ghost"), count = 6 - pirates, tile = right } };
 			mission.spawnAnimation = scene.gameObject.AddComponent<AnimationChain>();
 			mission.spawnLightnings = scene.gameObject.AddComponent<Mission_H0_1_Lightnings>();
 			PPTextureManager.current.isLoading = true;
@@ -63,11 +66,11 @@ namespace Braveland.Tests
 			Assert.Equal(1f, ghost.creature.sprite.opacity);
 			Assert.Equal("face_shipboy face_ghost face_captain_01 face_captain_01 face_hero_captain face_captain_01 ", show);
 
-			// The ghost (initiative 8) hits first; the pirates strike back until it falls.
-			Host.RunUntil(() => { scene.TapTile(right); return ghost.isDead; });
+			// The ghost (initiative 8) hits first; the pirates strike back until a side falls.
+			Host.RunUntil(() => { scene.TapTile(right); return ghost.isDead || pirate.isDead; });
 			Assert.Equal("face_captain_01 face_ghost face_shipboy face_captain_01 face_shipboy ", Talk(5));
 			Assert.Equal("b3_comics_start_explode", SceneManager.GetActiveScene().name);
-			Assert.True(BattleResult.win);
+			Assert.Equal(win, BattleResult.win);
 			Assert.Equal(100, Save.Current.Player.Gold);
 		}
 
