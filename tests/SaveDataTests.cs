@@ -38,6 +38,13 @@ namespace Braveland.Tests
 			Load("{'level':15}");
 			Assert.False(Player.Current.LevelUp(2));
 			Assert.Equal((15, 0), (Player.Current.Level, Player.Current.AvailableSkillPoints));
+
+			// Every field of a save comes back from it, and goes out again, as written.
+			var save = "{'level':4,'gold':7,'army':[{'creature':'Pirate','count':3}],'spells':['Rum','','','','','','','','',''],'items':['Cutlass'],'equipped':{'Weapon':'Cutlass'},'state':['SeaStorm'],'attributeBonuses':{'Leadership':5},'skillPoints':2,'skills':['PowerCritical']}";
+			Load(save);
+			Save.Current.Store();
+			Save.Reload();
+			Assert.Equal(JValue.Parse(save).ToJson(), Player.Current.ToElementary().ToJson());
 		}
 
 		[Fact]

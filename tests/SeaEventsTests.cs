@@ -15,15 +15,15 @@ namespace Braveland.Tests
 {
 	public class SeaEventsTests : GameTest
 	{
-SeaWorldMap map;
-readonly List<string> seen = new List<string>();
+		SeaWorldMap map;
+		readonly List<string> seen = new List<string>();
 		bool done;
 
-static JObject Vars => Save.Current.Variables.Data;
+		static JObject Vars => Save.Current.Variables.Data;
 
-static Player Hero => Player.Current;
+		static Player Hero => Player.Current;
 
-static string M(string key) => Localization.GetMessage(key);
+		static string M(string key) => Localization.GetMessage(key);
 
 		public SeaEventsTests()
 		{
@@ -158,14 +158,33 @@ static string M(string key) => Localization.GetMessage(key);
 		[Fact]
 		public void Stranger_TheftTakesWhatThereIsUpTo300()
 		{
-			foreach (var gold in new[] { 120, 0 })
+			foreach (var gold in new[] { 500, 120, 0 })
 			{
 				Hero.SetGold(gold);
 				var seed = 1000;
 				var shown = Play(Fire(0, ref seed), 0);
-				Assert.Equal(0, Hero.Gold);
-				Assert.Equal(gold > 0 ? string.Format(M("B3Chat.Stranger.16"), 120, M("B3Chat.Stranger.19")) : M("B3Chat.Stranger.15"), shown[^1]);
+				Assert.Equal(System.Math.Max(0, gold - 300), Hero.Gold);
+				Assert.Equal(gold > 0 ? string.Format(M("B3Chat.Stranger.16"), System.Math.Min(300, gold), M("B3Chat.Stranger.19")) : M("B3Chat.Stranger.15"), shown[^1]);
 			}
+		}
+
+		[Fact]
+		public void ChestAndBottle_ShowEachOutcome()
+		{
+			var seed = 0;
+			var lines = new List<string>();
+			for (var i = 0; i < 30; i++)
+			{
+				lines.AddRange(Play(Fire(1, ref seed), 0));
+				lines.AddRange(Play(Fire(2, ref seed)));
+			}
+			// Gold, an empty chest and a curse; the bottle's four messages.
+			Assert.Subset(new HashSet<string>(lines), new HashSet<string> { M("B3Chat.Chest.7") + "|chest", M("B3Chat.Chest.8"), M("B3Chat.Chest.10") + "|curse",
+				M("PirateRandom.Bottle.0"), M("PirateRandom.Bottle.1"), M("PirateRandom.Bottle.2"), M("PirateRandom.Bottle.3") });
+			Assert.True(Hero.HasCurse);
+			var gold = Hero.Gold;
+			Assert.Equal(M("B3Chat.Chest.5"), Play(Fire(1, ref seed), 1)[^1]);
+			Assert.Equal(gold, Hero.Gold);
 		}
 
 		[Fact]
@@ -219,7 +238,7 @@ static string M(string key) => Localization.GetMessage(key);
 		}
 
 		// A seed from `seed` on whose roll FireEvent picks core event `core`; returns its job.
-IEnumerator Fire(int core, ref int seed)
+		IEnumerator Fire(int core, ref int seed)
 		{
 			while (true)
 			{
@@ -235,7 +254,7 @@ IEnumerator Fire(int core, ref int seed)
 
 		// Runs the job as a user would: reads each chat line and popup, taps on, answering the
 		// questions in order (then 0); returns what was shown.
-List<string> Play(IEnumerator job, params int[] answers)
+		List<string> Play(IEnumerator job, params int[] answers)
 		{
 			seen.Clear();
 			done = false;
@@ -244,7 +263,7 @@ List<string> Play(IEnumerator job, params int[] answers)
 			return seen;
 		}
 
-void Tap(params int[] answers)
+		void Tap(params int[] answers)
 		{
 			var next = 0;
 			Assert.True(Host.RunUntil(() =>
