@@ -84,17 +84,24 @@ namespace Braveland.Tests
 			Host.RunFrame();
 		}
 
-		[Fact]
-		public void Tutorial1_PlaysTheGhostsTurnThenLeadsThePirate()
+		// BattleTutorial1 with its pirates on the left and its ghost on the right.
+		private BattleTutorial1 Tutorial1(out CreatureStack pirate, out CreatureStack ghost)
 		{
-			var from = host.Tile(-100);
-			var pirate = host.Stack("Pirate", 5, from);
-			var ghost = host.Stack("Ghost", 1, host.Tile(100));
+			pirate = host.Stack("Pirate", 5, host.Tile(-100));
+			ghost = host.Stack("Ghost", 1, host.Tile(100));
 			var t = Tutorial<BattleTutorial1>();
 			t.pirate = pirate.creature;
 			t.pirateTarget = host.Tile(-50);
 			t.ghostTarget = host.Tile(50);
 			t.ghost = ghost;
+			return t;
+		}
+
+		[Fact]
+		public void Tutorial1_PlaysTheGhostsTurnThenLeadsThePirate()
+		{
+			var t = Tutorial1(out var pirate, out var ghost);
+			var from = pirate.tile;
 
 			Read(3);
 			Seen();
@@ -116,40 +123,18 @@ namespace Braveland.Tests
 			Assert.Equal(new[] { At("1.1", -100), At("1.2", -100), At("1.3", -50), At("1.4", -50, " arrow"), At("1.5", 50), At("1.6", 50, " arrow"), At("1.7", 50), At("1.8", 50) }, seen);
 		}
 
-		[Fact]
-		public void Tutorial1_EndsWithoutTheGhostHintsOnceTheGhostIsKilled()
+		// A killed ghost gets no more hints: with another enemy the tutorial ends, alone the battle
+		// ends it, closing its arrow.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void Tutorial1_EndsOnceTheGhostIsKilled(bool otherEnemy)
 		{
-			var pirate = host.Stack("Pirate", 5, host.Tile(-100));
-			var ghost = host.Stack("Ghost", 1, host.Tile(100));
-			host.Stack("Ghost", 1, host.Tile(150));
-			var t = Tutorial<BattleTutorial1>();
-			t.pirate = pirate.creature;
-			t.pirateTarget = host.Tile(-50);
-			t.ghostTarget = host.Tile(50);
-			t.ghost = ghost;
-
-			Read(3);
-			Seen();
-			Tap(t.pirateTarget);
-			Read();
-			Seen();
-			ghost.hitPoints = 1;
-			Tap(ghost.tile);
-			Assert.True(ghost.isDead);
-			Assert.True(Host.RunUntil(() => scene.tutorial == null));
-			Assert.Equal(6, seen.Count);
-		}
-
-		[Fact]
-		public void Tutorial1_EndsWithTheBattleWhenItsAttackWins()
-		{
-			var pirate = host.Stack("Pirate", 5, host.Tile(-100));
-			var ghost = host.Stack("Ghost", 1, host.Tile(100));
-			var t = Tutorial<BattleTutorial1>();
-			t.pirate = pirate.creature;
-			t.pirateTarget = host.Tile(-50);
-			t.ghostTarget = host.Tile(50);
-			t.ghost = ghost;
+			var t = Tutorial1(out var pirate, out var ghost);
+			if (otherEnemy)
+			{
+				host.Stack("Ghost", 1, host.Tile(150));
+			}
 
 			Read(3);
 			Seen();
@@ -159,8 +144,9 @@ namespace Braveland.Tests
 			var arrow = last;
 			ghost.hitPoints = 1;
 			Tap(ghost.tile);
-			Assert.True(Host.RunUntil(() => !arrow));
-			Assert.Null(scene.tutorial);
+			Assert.True(ghost.isDead);
+			Assert.True(Host.RunUntil(() => !arrow && scene.tutorial == null));
+			Assert.Equal(6, seen.Count);
 		}
 
 		[Fact]
