@@ -40,7 +40,7 @@ namespace Braveland.Tests
 			Assert.Equal((15, 0), (Player.Current.Level, Player.Current.AvailableSkillPoints));
 
 			// Every field of a save comes back from it, and goes out again, as written.
-			var save = "{'level':4,'gold':7,'army':[{'creature':'Pirate','count':3}],'spells':['Rum','','','','','','','','',''],'items':['Cutlass'],'equipped':{'Weapon':'Cutlass'},'state':['SeaStorm'],'attributeBonuses':{'Leadership':5},'skillPoints':2,'skills':['PowerCritical']}";
+			var save = "{'level':4,'gold':7,'army':[{'creature':'Pirate','count':3}],'spells':['Rum','','','','','','','','',''],'items':['Cutlass'],'equipped':{'Weapon':'Cutlass'},'state':['SeaStorm'],'attributeBonuses':{'Leadership':5},'skillPoints':2,'hasCurse':true,'hasBlessing':false,'skills':['PowerCritical']}";
 			Load(save);
 			Save.Current.Store();
 			Save.Reload();

@@ -181,6 +181,7 @@ namespace Braveland.Tests
 			// Gold, an empty chest and a curse; the bottle's four messages.
 			Assert.Subset(new HashSet<string>(lines), new HashSet<string> { M("B3Chat.Chest.7") + "|chest", M("B3Chat.Chest.8"), M("B3Chat.Chest.10") + "|curse",
 				M("PirateRandom.Bottle.0"), M("PirateRandom.Bottle.1"), M("PirateRandom.Bottle.2"), M("PirateRandom.Bottle.3") });
+			Save.Reload();
 			Assert.True(Hero.HasCurse);
 			var gold = Hero.Gold;
 			Assert.Equal(M("B3Chat.Chest.5"), Play(Fire(1, ref seed), 1)[^1]);

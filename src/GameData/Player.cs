@@ -275,6 +275,8 @@ namespace Braveland.Book3.GameData
 		{
 			var json = base.DoToElementary ();
 			json["skillPoints"] = (JValue)AvailableSkillPoints;
+			json["hasCurse"] = hasCurse;
+			json["hasBlessing"] = hasBlessing;
 			if (Skills.Count > 0)
 			{
 				var skills = new JArray(Skills.Count);
@@ -296,6 +298,8 @@ namespace Braveland.Book3.GameData
 			base.DoFromElementary (data);
 			// Negative saved points load as zero.
 			AvailableSkillPoints = Mathf.Max(0, data.Int("skillPoints"));
+			hasCurse = data.Bool("hasCurse");
+			hasBlessing = data.Bool("hasBlessing");
 			Skills.Clear();
 			var skills = data.Array("skills");
 			if (skills != null)

@@ -152,16 +152,10 @@ namespace UnityEngine
 		}
 
 		public static Color black => new Color(0f, 0f, 0f);
-
-		public static Color white => new Color(1f, 1f, 1f);
-
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
 	}
 
 	public struct Mathf
 	{
-		public const float PI = (float)Math.PI;
-
 		public static int Max(int a, int b) => a > b ? a : b;
 
 		public static float Max(float a, float b) => a > b ? a : b;
@@ -181,12 +175,6 @@ namespace UnityEngine
 		public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-
-		public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
-
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
-
-		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 	}
 
 	public enum SystemLanguage
