@@ -24,6 +24,15 @@ namespace Braveland.Tests
 				items[i] = go.AddComponent<CreaturePoolShopItem>();
 				items[i].creature = CreatureMetadata.Find("Pirate");
 				items[i].startAmount = 3;
+				items[i].icon = go.AddComponent<PPSprite>();
+				items[i].icon.size = new Vector2(0f, 8f);
+				items[i].costLabel = go.AddComponent<PPTextMesh>();
+				items[i].amountLabel = new GameObject().AddComponent<PPTextMesh>();
+				items[i].commentLabel = go.AddComponent<PPTextMesh>();
+				items[i].increaseLabel = go.AddComponent<PPTextMesh>();
+				items[i].buyButton = go.AddComponent<PPButtonBase>();
+				items[i].unlockEffect = new GameObject();
+				items[i].unlockEffect.SetActive(false);
 			}
 			Host.RunFrame();
 			return items;
@@ -40,14 +49,12 @@ namespace Braveland.Tests
 			Hero.AddCreatures(CreatureMetadata.Find("Pirate"), 1);
 			var item = OpenShop("Pirate")[0];
 			var shop = item.transform.parent.GetComponent<Shop>();
-			Assert.Equal(3, item.amount);
-			Assert.Equal("<color=#fff>1</color>/6", item.GetComment());
-			Assert.Equal("icon_pirate", item.GetIcon().sprite);
+			Assert.Equal(("icon_pirate", 4f, "40", "3", "<color=#fff>1</color>/6", true, true), (item.icon.spriteName, item.icon.offset.y, item.costLabel.text, item.amountLabel.text, item.commentLabel.text, item.buyButton.IsEnabled, item.unlockEffect.activeSelf));
 
 			shop.Tap(item);
 			Assert.Equal(2, Hero.AvailableArmy[0].Count);
 			Assert.Equal(60, Hero.Gold);
-			Assert.Equal(2, item.amount);
+			Assert.Equal(("2", "<color=#fff>2</color>/6"), (item.amountLabel.text, item.commentLabel.text));
 
 			shop.TapHint(item);
 			var popup = Object.FindObjectOfType<AlertPopup>();
@@ -66,6 +73,8 @@ namespace Braveland.Tests
 			Assert.Equal(20, Hero.Gold);
 			Assert.Equal(3, Hero.AvailableArmy[0].Count);
 			Assert.Equal(2, Braveland.Book3.GameData.Progress.Current.GetCreaturePool("pirate").Int("sold"));
+			// Unlocked and played once: the next opening plays no unlock.
+			Assert.False(OpenShop("Pirate")[0].unlockEffect.activeSelf);
 		}
 
 		[Fact]
@@ -82,13 +91,13 @@ namespace Braveland.Tests
 
 			var items = OpenShop("Pirate", "Pirate2");
 			Assert.Equal(6, items[0].amount);
-			Assert.Equal(0, items[0].amountIncrease);
+			Assert.Null(items[0].increaseLabel.text);
 			Assert.False(items[0].isSoldOut);
 
-			items[0].ResetAmountIncrease();
-			OpenShop("Pirate", "Pirate3");
+			// Shown once: the gain of a later opening.
+			Assert.Equal("+3", OpenShop("Pirate", "Pirate3")[1].increaseLabel.text);
 			Assert.Equal(9, items[0].amount);
-			Assert.Equal(3, items[0].amountIncrease);
+			Assert.Null(OpenShop("Pirate")[0].increaseLabel.text);
 
 			pool["sold"] = 12;
 			Assert.Equal(0, items[0].amount);
@@ -125,7 +134,7 @@ namespace Braveland.Tests
 			Hero.Gold = 40;
 			Tap(item);
 			Assert.Equal(6, Hero.AvailableArmy[0].Count);
-			Assert.Equal("<color=#6f6>6</color>/6", item.GetComment());
+			Assert.Equal(("<color=#6f6>6</color>/6", false), (item.commentLabel.text, item.buyButton.IsEnabled));
 
 			// Buying at the cap is refused and costs nothing.
 			Hero.Gold = 100;

@@ -21,6 +21,14 @@ public class ShopItemIconInfo
 public class ShopItem : MonoBehaviour
 {
 	public int startAmount;
+	// The slot's view, set by its prefab.
+	public PPSprite icon;
+	public PPTextMesh costLabel;
+	public PPTextMesh amountLabel;
+	public PPTextMesh commentLabel;
+	public PPTextMesh increaseLabel;
+	public PPButtonBase buyButton;
+	public GameObject unlockEffect;
 
 	protected JObject config
 	{
