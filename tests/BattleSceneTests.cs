@@ -110,11 +110,10 @@ namespace Braveland.Tests
 			rum.button.UserTap();
 			Host.RunUntil(() => !popup);
 			Assert.Equal("rum", scene.selectedSpell.className);
-			// The cast costs 2 and does no damage; the next turn adds 1.
+			// The cast costs 2 and deals 10; the next turn adds 1.
 			scene.TapTile(ghost.tile);
 			Host.RunFrame();
-			Assert.Equal(1, scene.userPlayer.courage);
-			Assert.Equal(25, ghost.hitPoints);
+			Assert.Equal((1, 15), (scene.userPlayer.courage, ghost.hitPoints));
 
 			var closed = false;
 			scene.rageButton.UserTap();
@@ -167,18 +166,28 @@ namespace Braveland.Tests
 			BattleScene.previousScene = "worldmap";
 			var script = scene.gameObject.AddComponent<GoldScript>();
 			scene.script = script;
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Shipboy"), 3);
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 1);
 			host.Stack("Pirate", 1, host.Tile(-100));
 			host.Stack("Ghost", 1, host.Tile(100));
+			host.Tile(-200);
+			host.Tile(-300);
 			Host.RunFrame();
+			// One of the saved shipboys dies, and the archer.
+			var army = scene.userPlayer.totalArmy;
+			army[1].Damage(8);
+			army[2].Damage(14);
 			scene.exitButton.UserTap();
 			var popup = scene.GetComponentInChildren<AlertPopup>();
 			Assert.Equal(Localization.GetMessage("Battle.Lose"), popup.textMesh.text);
 			Assert.True(script.lost);
 			Assert.False(BattleResult.win);
-			Assert.Equal(100 + 30 - 5, Save.Current.Player.Gold);
 			Host.RunUntil(() => popup.isReady);
 			popup.okButton.UserTap();
 			Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "worldmap"));
+			Save.Reload();
+			var hero = Save.Current.Player;
+			Assert.Equal((100 + 30 - 5, "shipboy 2"), (hero.Gold, string.Join(" ", hero.AvailableArmy.Select(s => s.Creature.className + " " + s.Count))));
 		}
 
 		private class GoldScript : BattleSceneScript

@@ -171,18 +171,21 @@ namespace Braveland.Tests
 			Assert.Equal(new[] { At("2.1", -100), At("2.2", 300, " right"), At("2.3", 50, " centred"), At("2.4", 50, " centred"), At("2.5", 50, " arrow right") }, seen);
 		}
 
+		// The archer from the save carries its data's special: its attack times 3 kills the enemy
+		// (3 archers roll 6..15 alone), and the closing hint comes at the archer's next turn.
 		[Fact]
 		public void Tutorial3_PointsAtTheSpecialButtonThenAtTheEnemy()
 		{
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 3);
 			var from = host.Tile(-100);
-			var archer = host.Stack("Archer", 2, from);
-			archer.creature.specialActions = new[] { new SpecialAction() };
-			var enemy = host.Stack("Pirate", 5, host.Tile(100));
+			var enemy = host.Stack("Pirate", 1, host.Tile(100));
+			host.Stack("Shipboy", 1, host.Tile(150));
 			var t = Tutorial<BattleTutorial3>();
-			t.archerType = archer.creature.metadata;
+			t.archerType = CreatureMetadata.Find("Archer");
 			t.enemy = enemy.creature;
 
 			Host.RunUntil(() => Shown.current);
+			var archer = scene.userPlayer.aliveArmy[0];
 			Assert.InRange(Time.time, 1f, 1.1f);
 			Read();
 			Seen();
@@ -195,9 +198,11 @@ namespace Braveland.Tests
 			Assert.NotNull(scene.specialAction);
 			Tap(from);
 			Assert.Same(empty, archer.tile);
+			enemy.hitPoints = 16;
 			Tap(enemy.tile);
+			Assert.True(enemy.isDead);
+			Assert.Null(scene.specialAction);
 			Read();
-			Assert.NotEqual((2, 14), (archer.count, archer.hitPoints));
 			Assert.True(Host.RunUntil(() => scene.tutorial == null, 2));
 			Assert.Equal(new[] { At("3.1", 200, " down"), At("3.2", 200, " arrow down"), At("3.3", 100, " arrow right"), At("3.4", 200, " down") }, seen);
 		}
@@ -239,7 +244,8 @@ namespace Braveland.Tests
 			Tap(host.Tile(-50));
 			Assert.Same(from, pirate.tile);
 			Tap(ghost.tile);
-			Assert.Equal(0, scene.userPlayer.courage);
+			// The cast takes one ghost's 25.
+			Assert.Equal((0, 8, health), (scene.userPlayer.courage, ghost.count, ghost.hitPoints));
 			Assert.Null(scene.tutorial);
 			Assert.Equal(new[] { At("4.1", 300, " right down"), At("4.2", 300, " right down"), At("4.3", 100, " centred"), At("4.4", 100, " centred"),
 				At("4.5", 300, " arrow right down"), At("4.6", 0), At("4.7", 0, " arrow"), At("4.8", 100, " arrow right down") }, seen);

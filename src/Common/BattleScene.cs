@@ -46,12 +46,14 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	public bool skipPhase { get; set; }
 	// Chosen in the spells popup: the user's next Action casts it.
 	public Spell selectedSpell { get; private set; }
-	// Armed by SelectSpecial for the rest of the turn.
+	// Armed by SelectSpecial; the turn's Action spends it.
 	public SpecialAction specialAction { get; private set; }
 
 	private bool _waitingForUser;
 	private bool _ended;
 	private readonly List<BattleTutorialMessage> _messages = new List<BattleTutorialMessage>();
+	// The user's stacks placed from the saved army, by their slot.
+	private readonly Dictionary<ArmySlot, CreatureStack> _armyStacks = new Dictionary<ArmySlot, CreatureStack>();
 
 	public BattleTutorialMessageCorner ShowTutorialMessageWaitLocalized(FieldTile tile, string key, string text)
 	{
@@ -168,7 +170,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		}
 		foreach (var slot in Save.Current.Player.AvailableArmy)
 		{
-			Place(slot.Creature, slot.Count, userPlayer);
+			_armyStacks[slot] = Place(slot.Creature, slot.Count, userPlayer);
 		}
 		if (DungeonSession.dungeon != null)
 		{
@@ -206,9 +208,10 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	}
 
 	/// <summary>
-	/// A stack of the creature on the first free tile of the player's side, if one is left.
+	/// A stack of the creature on the first free tile of the player's side, if one is left (else
+	/// null).
 	/// </summary>
-	private void Place(CreatureMetadata metadata, int count, BattlePlayer player)
+	private CreatureStack Place(CreatureMetadata metadata, int count, BattlePlayer player)
 	{
 		var tile = System.Array.Find(GetComponentsInChildren<FieldTile>(), t => !t.creature && (t.transform.position.x < 0f) == (player.side == PlayerSide.Left));
 		if (tile)
@@ -216,8 +219,10 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 			var creature = new GameObject(metadata.name).AddComponent<Creature>();
 			creature.metadata = metadata;
 			creature.sprite = creature.gameObject.AddComponent<PPSprite>();
-			AddStack(creature, player, tile, count);
+			creature.specialActions = metadata.specialActions;
+			return AddStack(creature, player, tile, count);
 		}
+		return null;
 	}
 
 	/// <summary>
@@ -278,19 +283,26 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	}
 
 	/// <summary>
-	/// Casts the chosen spell for its cost in courage, else attacks: the stack's count times a
-	/// roll in its damage range.
+	/// Casts the chosen spell on the target for its cost in courage, else attacks: the stack's
+	/// count times a roll in its damage range, times an armed special's factor.
 	/// </summary>
 	private void Act(CreatureStack stack, CreatureStack target)
 	{
 		if (selectedSpell)
 		{
 			currentPlayer.courage -= selectedSpell.GetCost();
+			target.Damage(selectedSpell.damage);
 			selectedSpell = null;
 			return;
 		}
 		var metadata = stack.creature.metadata;
-		target.Damage(stack.count * Random.Range(metadata.minDamage, metadata.maxDamage + 1));
+		var damage = stack.count * Random.Range(metadata.minDamage, metadata.maxDamage + 1);
+		if (specialAction != null)
+		{
+			damage *= specialAction.damageFactor;
+			specialAction = null;
+		}
+		target.Damage(damage);
 	}
 
 	// While the tutorial asks to wait on the phase, a frame passes and it is asked again.
@@ -331,6 +343,17 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		BattleResult.win = win;
 		yield return Run(script ? script.ConfigureBattleResult() : null);
 		Save.Current.Player.AddGold(BattleResult.goldPlus - BattleResult.goldMinus);
+		// The survivors' counts go back to the saved army (a dead stack leaves it) and the save
+		// keeps the battle's end.
+		foreach (var pair in _armyStacks)
+		{
+			if (pair.Value)
+			{
+				pair.Key.Count = pair.Value.count;
+			}
+		}
+		Save.Current.Player.AvailableArmy.RemoveAll(slot => slot.Count <= 0);
+		Save.Current.Store();
 		yield return Run(script ? script.End(win) : null);
 		if (!hideWinPopup)
 		{

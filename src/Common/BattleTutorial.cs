@@ -61,8 +61,8 @@ public static class BattleTutorial
 		return new WaitState { until = Time.time + seconds };
 	}
 
-	// Done when the phase comes with the stack current; meanwhile a skipping one ends the turn of
-	// any other stack.
+	// Done when the phase comes with the stack current, or once the stack has died or is gone;
+	// meanwhile a skipping one ends the turn of any other stack.
 	private class UntilState : BattleTutorialState
 	{
 		public CreatureStack stack;
@@ -71,8 +71,8 @@ public static class BattleTutorial
 
 		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
 		{
-			done = phase == this.phase && scene.currentStack == stack;
-			if (skip && phase == BattleTutorialPhase.SelectStart && scene.currentStack != stack)
+			done = !stack || stack.isDead || phase == this.phase && scene.currentStack == stack;
+			if (skip && !done && phase == BattleTutorialPhase.SelectStart && scene.currentStack != stack)
 			{
 				scene.playerAction = BattleScenePlayerAction.EndTurn;
 			}

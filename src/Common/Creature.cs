@@ -4,6 +4,8 @@ using UnityEngine;
 public class SpecialAction
 {
 	public bool isLocked;
+	// The armed special multiplies the attack it is used on.
+	public int damageFactor;
 }
 
 public class Creature : MonoBehaviour

@@ -18,6 +18,8 @@ public class CreatureMetadata : MonoBehaviour
 	public int initiative;
 	public int minDamage;
 	public int maxDamage;
+	// The kind's special actions, which a creature placed by the battle carries.
+	public SpecialAction[] specialActions = new SpecialAction[0];
 
 	/// <summary>
 	/// The creature asset of that name ("Shipboy"), or null.

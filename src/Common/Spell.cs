@@ -12,6 +12,8 @@ public class Spell : MonoBehaviour
 	public string iconSprite;
 	public PPTextureBundleBase iconSpriteBundle;
 	public int cost;
+	// What a cast takes from the target stack's hit points.
+	public int damage;
 
 	private BattlePlayer player;
 	private bool available;
