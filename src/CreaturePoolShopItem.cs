@@ -142,8 +142,7 @@ namespace Braveland.Book3
 			foreach (var army in Save.Current.Player.AvailableArmy)
 			if (army != null && army.Creature != null && army.Creature.className == creature.className)
 			{
-				// Takes the last matching stack rather than a sum, unlike CanBeBought.
-				amount = army.Count;
+				amount += army.Count;
 			}
 
 			if (amount >= leadership)

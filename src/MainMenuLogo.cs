@@ -73,27 +73,29 @@ namespace Braveland.Book3
         }
 
         /// <summary>
-        /// The mesh and material are detached first, then the mesh copy is destroyed and the
-        /// material released.
+        /// The material is detached first, then released. The mesh copy stays on the renderer
+        /// until OnDestroy, so the cloth still shows when the logo is enabled again.
         /// </summary>
         private void OnDisable()
         {
             if (clothRenderer)
             {
                 clothRenderer.sharedMaterial = null;
-                clothRenderer.sharedMesh = null;
-            }
-
-            if (_newMesh)
-            {
-                Object.DestroyImmediate(_newMesh);
-                _newMesh = null;
             }
 
             if (_material != null)
             {
                 _material.Release();
                 _material = null;
+            }
+        }
+
+        private void OnDestroy()
+        {
+            if (_newMesh)
+            {
+                Object.DestroyImmediate(_newMesh);
+                _newMesh = null;
             }
         }
     }

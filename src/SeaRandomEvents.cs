@@ -58,7 +58,7 @@ namespace Braveland.Book3 {
 		/// </summary>
 		static readonly Event[] ShipEvents = {
 			new Event { weight = 60 },
-			new Event { weight = 40, condition = map => (Save.Current.Variables.Data.Bool("sea_traders_met") && BattleCondition(map)) },
+			new Event { weight = 40, condition = map => (Save.Current.Variables.Data.Int("sea_traders_met") > 0 && BattleCondition(map)) },
 			new Event { weight = 30, condition = BattleCondition },
 			new Event { weight = 40, condition = BattleCondition }
 		};

@@ -124,7 +124,7 @@ namespace Braveland.Tests
 		}
 
 		[Fact]
-		public void LogoBakesScaleIntoClothCopyAndFreesItWhenDisabled()
+		public void LogoBakesScaleIntoClothCopyAndFreesItWhenDestroyed()
 		{
 			var logo = Logo(0.8f);
 			var cloth = logo.clothRenderer;
@@ -138,10 +138,11 @@ namespace Braveland.Tests
 			Assert.Equal(1, logo.textureBundle.holders);
 
 			logo.gameObject.SetActive(false);
-			Assert.Null(cloth.sharedMesh);
+			Assert.Same(copy, cloth.sharedMesh);
 			Assert.Null(cloth.sharedMaterial);
-			Assert.False(copy);
 			Assert.Equal(0, logo.textureBundle.holders);
+			Object.DestroyImmediate(logo.gameObject);
+			Assert.False(copy);
 		}
 
 		[Fact]

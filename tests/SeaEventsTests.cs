@@ -54,14 +54,15 @@ namespace Braveland.Tests
 		[Fact]
 		public void ShipBattle_RunsTheBattleAndBringsItsEndBack()
 		{
-			map.FindEvent("g_utility", "Bandits").configW["lastSetIndex"] = 0;
-			var seed = 6000;
+			map.FindEvent("g_utility", "Kingdom").configW["lastSetIndex"] = 0;
+			Vars["sea_traders_met"] = 1;
+			var seed = 6006;
 			var shown = Play(Fire(3, ref seed), 1);
-			// Declined, the bandits attack anyway.
-			Assert.Equal(M("B3Chat.Ship.33"), shown[2]);
+			// Declined, the kingdom's ship (met once traders were) attacks anyway.
+			Assert.Equal(M("B3Chat.Ship.28"), shown[2]);
 			Assert.Equal("b3_sea_random", SceneManager.GetActiveScene().name);
-			Assert.Equal(("g_utility", "Bandits", (string)null), (BattleScene.missionNode, BattleScene.missionEvent, BattleScene.checkpoint));
-			Assert.Same(Tables.Dungeons[4], DungeonSession.dungeon);
+			Assert.Equal(("g_utility", "Kingdom", (string)null), (BattleScene.missionNode, BattleScene.missionEvent, BattleScene.checkpoint));
+			Assert.Same(Tables.Dungeons[5], DungeonSession.dungeon);
 			Assert.Equal(1, DungeonSession.setIndex);
 			// The battle (no field: lost at once) ends back on the map with its closing chat.
 			Host.RunFrame();
@@ -70,7 +71,7 @@ namespace Braveland.Tests
 			Host.RunUntil(() => map);
 			Assert.Equal(new[] { M("B3Chat.CommonBattle.1"), M("B3Chat.CommonBattle.2") }, Play(null));
 			Assert.Equal(0, Vars.Int("sea_battle_count"));
-			Assert.Equal(0, map.FindEvent("g_utility", "Bandits").config.Int("lastSetIndex"));
+			Assert.Equal(0, map.FindEvent("g_utility", "Kingdom").config.Int("lastSetIndex"));
 		}
 
 		[Fact]

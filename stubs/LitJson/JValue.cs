@@ -39,11 +39,7 @@ namespace LitJson
 
 		public static explicit operator bool(JValue v)
 		{
-			if (v == null || v._value == null || v._value is string)
-			{
-				return false;
-			}
-			return v._value is bool ? (bool)v._value : Convert.ToDouble(v._value) != 0;
+			return v != null && v._value is bool && (bool)v._value;
 		}
 
 		public static explicit operator string(JValue v)
