@@ -57,7 +57,7 @@ namespace Braveland.Book3
             yield return msg.WaitTutorial();
 
             // The extra hint is shown only while courage is below the spell cost.
-            if (((BattlePlayer)SingletonBehaviour<BattleScene>.current.userPlayer).courage < spell.GetCost())
+            if (player.courage < spell.GetCost())
             {
                 msg = (BattleTutorialMessageCorner)scene.ShowTutorialMessageLocalized(scene.tutorialMessageWaitPrototype, position,
                     "Tutorial3.Mission4.2", GetMessage("Tutorial3.Mission4.2"), null);

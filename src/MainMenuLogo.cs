@@ -32,7 +32,7 @@ namespace Braveland.Book3
             clothContainer.parent = logo.parent;
             var containerScale = clothContainer.lossyScale;
             
-            _newMesh = Object.Instantiate(clothMesh) as Mesh;
+            _newMesh = Object.Instantiate(clothMesh);
             var vertices = _newMesh.vertices;
             for (var i = 0; i < vertices.Length; i++)
             {

@@ -86,13 +86,13 @@ namespace Braveland.Book3
                 // A slot with no matching spell gets the locked graphic and no buttons.
                 if (!spell)
                 {
-                    var slotGraphics = (PPSprite)Instantiate(_spellLockedPrototype, slot.position, Quaternion.identity);
+                    var slotGraphics = Instantiate(_spellLockedPrototype, slot.position, Quaternion.identity);
                     slotGraphics.transform.parent = slot;
                     slotGraphics.opacityController = opacityController;
                     continue;
                 }
 
-                var slotElement = (PirateSpellsPopupSpell)Instantiate(_spellPrototype, slot.position, Quaternion.identity);
+                var slotElement = Instantiate(_spellPrototype, slot.position, Quaternion.identity);
                 slotElement.transform.parent = slot;
                 slotElement.opacityController.opacityController = opacityController;
                 // Started explicitly so the slot's opacity follows this popup's controller from

@@ -199,7 +199,7 @@ namespace Braveland.Book3.GameData
 			{
 				// Each spell is a cloned instance parented to the battle object, so battle changes
 				// leave the templates untouched.
-				battlePlayer.availableSpells[i] = (Spell)UnityEngine.Object.Instantiate(Spells[i].Spell);
+				battlePlayer.availableSpells[i] = UnityEngine.Object.Instantiate(Spells[i].Spell);
 				battlePlayer.availableSpells[i].transform.parent = t;
 			}
 			return battlePlayer;
@@ -274,7 +274,7 @@ namespace Braveland.Book3.GameData
 		protected override JObject DoToElementary ()
 		{
 			var json = base.DoToElementary ();
-			json["skillPoints"] = (JValue)AvailableSkillPoints;
+			json["skillPoints"] = AvailableSkillPoints;
 			json["hasCurse"] = hasCurse;
 			json["hasBlessing"] = hasBlessing;
 			if (Skills.Count > 0)

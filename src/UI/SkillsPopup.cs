@@ -134,7 +134,7 @@ namespace Braveland.Book3.UI
         {
             var slotTransform = slot.transform;
             var pos = slotTransform.position;
-            var animator = (Animator) Instantiate(unlockAnimationPrototype, pos, Quaternion.identity);
+            var animator = Instantiate(unlockAnimationPrototype, pos, Quaternion.identity);
             animator.transform.parent = slotTransform.parent;
             animator.GetComponent<PPOpacityController>().opacityController = opacityController;
             animator.gameObject.SetActive(true);
@@ -285,7 +285,7 @@ namespace Braveland.Book3.UI
             var pos = transform.position;
             pos.y = pos.y + 100.0f;
             pos.z = pos.z - 4.5f;
-            var msg = (BattleTutorialMessage)Instantiate(WorldMap.current.tutorialMessagePrototype, pos, Quaternion.identity);
+            var msg = Instantiate(WorldMap.current.tutorialMessagePrototype, pos, Quaternion.identity);
             msg.SetLocalizedText("Tutorial3.Skills.1", Localization.GetMessage("Tutorial3.Skills.1"));
             while (!msg.isVisible)
             {
@@ -295,7 +295,7 @@ namespace Braveland.Book3.UI
             yield return new WaitForSeconds(3.0f);
 
             msg.Close();
-            _tutorialMsg = (BattleTutorialMessage)Instantiate(WorldMap.current.tutorialMessagePrototype, pos, Quaternion.identity);
+            _tutorialMsg = Instantiate(WorldMap.current.tutorialMessagePrototype, pos, Quaternion.identity);
             _tutorialMsg.SetLocalizedText("Tutorial3.Skills.2", Localization.GetMessage("Tutorial3.Skills.2"));
             for (var i = 0; i < tutorialArrows.Length; i++)
             {
