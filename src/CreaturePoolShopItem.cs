@@ -91,9 +91,7 @@ namespace Braveland.Book3
 
 		public override void DecreaseAmount(int value)
 		{
-			// Reads the cached field directly, so poolData must already have been touched, as it
-			// is by amount or CanBeBought before a sale.
-			poolData["sold"] = _poolData.Int("sold") + value;
+			poolData["sold"] = poolData.Int("sold") + value;
 		}
 
 		public override void Activate()
@@ -118,9 +116,8 @@ namespace Braveland.Book3
 			if (!config.Bool("activated"))
 			{
 				configW["activated"] = true;
-				var amount = poolData.Int("amount");
 				poolData["increase"] = poolData.Int("increase") + startAmount;
-				poolData["amount"] = amount + startAmount;
+				poolData["amount"] = poolData.Int("amount") + startAmount;
 			}
 		}
 
@@ -137,7 +134,7 @@ namespace Braveland.Book3
 		{
 			// Cap is integer division of leadership by the creature's leadership cost; 50
 			// leadership and cost 8 gives a cap of 6.
-			var leadership = Save.Current.Player.GetAttributeValue(global::Braveland.GameData.PlayerAttribute.Leadership) / creature.leadership;
+			var maxAmount = Save.Current.Player.GetAttributeValue(global::Braveland.GameData.PlayerAttribute.Leadership) / creature.leadership;
 			var amount = 0;
 			foreach (var army in Save.Current.Player.AvailableArmy)
 			if (army != null && army.Creature != null && army.Creature.className == creature.className)
@@ -145,13 +142,13 @@ namespace Braveland.Book3
 				amount += army.Count;
 			}
 
-			if (amount >= leadership)
+			if (amount >= maxAmount)
 			{
-				return string.Format("<color=#6f6>{0}</color>/{1}", amount.ToString(), leadership.ToString());
+				return string.Format("<color=#6f6>{0}</color>/{1}", amount.ToString(), maxAmount.ToString());
 			}
 			else
 			{
-				return string.Format("<color=#fff>{0}</color>/{1}", amount.ToString(), leadership.ToString());
+				return string.Format("<color=#fff>{0}</color>/{1}", amount.ToString(), maxAmount.ToString());
 			}
 		}
 

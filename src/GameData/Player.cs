@@ -109,7 +109,7 @@ namespace Braveland.Book3.GameData
 		/// <summary>
 		/// Gets the player's coolness that boosts his strength.
 		/// </summary>
-		/// <value>Cooless from 1.0 to 1.6.</value>
+		/// <value>Coolness from 1.0 to 1.6.</value>
 		public float Coolness
 		{
 			get
@@ -226,8 +226,7 @@ namespace Braveland.Book3.GameData
 
 				for (var i = 0; i < Attributes.Length; i++)
 				{
-					var value = AttributeBonuses[Attributes[i]];
-					attrValues[i] = value;
+					attrValues[i] = AttributeBonuses[Attributes[i]];
 				}
 
 				for (var i = 0; i < ItemSlots.Length; i++)
@@ -248,17 +247,17 @@ namespace Braveland.Book3.GameData
 				}
 			}
 
-			var value2 = attrValues[index];
+			var value = attrValues[index];
 
 			if (attr == PlayerAttribute.Leadership)
 			{
 				// Level is clamped to 1..15 for the leadership table lookup, so out-of-range
 				// levels still index safely.
-				var levelLeadership = Mathf.Clamp(Level, 1, 15);
-				value2 = value2 + Tables.Levels[levelLeadership].Leadership;
+				var leadershipLevel = Mathf.Clamp(Level, 1, 15);
+				value = value + Tables.Levels[leadershipLevel].Leadership;
 			}
 			
-			return value2;
+			return value;
 		}
 
 		public override void NewGame()
