@@ -60,31 +60,31 @@ namespace Braveland.Book3
             {
                 for (int i = 0; i < heroAttributeBonuses.Length; i++)
                 {
-                    var collect = heroAttributeBonuses[i];
+                    var bonus = heroAttributeBonuses[i];
 
-                    switch (collect.attribute)
+                    switch (bonus.attribute)
                     {
                         // An attribute with no case here has no effect on the hero.
                         case HeroAttribute.HitPoints:
-                            attributes.maxHitPoints += collect.value;
+                            attributes.maxHitPoints += bonus.value;
                             break;
                         case HeroAttribute.Damage:
                             // Damage bonuses shift both ends of the range, so 5-8 with +2 becomes
                             // 7-10.
-                            damage.minValue += collect.value;
-                            damage.maxValue += collect.value;
+                            damage.minValue += bonus.value;
+                            damage.maxValue += bonus.value;
                             break;
                         case HeroAttribute.Speed:
-                            attributes.speed += collect.value;
+                            attributes.speed += bonus.value;
                             break;
                         case HeroAttribute.Initiative:
-                            attributes.initiative += collect.value;
+                            attributes.initiative += bonus.value;
                             break;
                         case HeroAttribute.PhysicalDefense:
-                            attributes.physicalDefense += collect.value;
+                            attributes.physicalDefense += bonus.value;
                             break;
                         case HeroAttribute.MagicalDefense:
-                            attributes.magicalDefense += collect.value;
+                            attributes.magicalDefense += bonus.value;
                             break;
                     }
                 }

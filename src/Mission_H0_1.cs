@@ -59,8 +59,8 @@ namespace Braveland.Book3
             {
                 // Enemies are spawned invisible and revealed only after the lightning animation
                 // plays on their tiles.
-                var creature = SingletonBehaviour<BattleScene>.current.InstantiateCreature(spawn[i].creature, scene.cpuPlayer, spawn[i].tile, spawn[i].count);
-                creature.creature.sprite.opacity = 0;
+                var stack = scene.InstantiateCreature(spawn[i].creature, scene.cpuPlayer, spawn[i].tile, spawn[i].count);
+                stack.creature.sprite.opacity = 0;
                 this.spawnLightnings.targets.Add(spawn[i].tile);
             }
             if (spawn.Length > 0 && tutorial)

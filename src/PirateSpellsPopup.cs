@@ -35,7 +35,7 @@ namespace Braveland.Book3
         {
             // Iterates in child order, so the first child whose name is a prefix wins when several
             // match.
-            for (int i = _spellContainer.childCount, j = 0; j < i; j++)
+            for (int count = _spellContainer.childCount, j = 0; j < count; j++)
             {
                 var t = _spellContainer.GetChild(j);
                 if (spell.className.StartsWith(t.name))

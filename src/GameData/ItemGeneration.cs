@@ -87,7 +87,7 @@ namespace Braveland.Book3.GameData
 				}
 			}
 			var generatedItems = new Dictionary<IntVector2, HeroPirateItem>(maxRequired);
-			var unusedItems = new List<IntVector2>(maxRequired);
+			var swappableSlots = new List<IntVector2>(maxRequired);
 
 			var allSlots = new List<int>(maxSlotsInGroup);
 
@@ -129,26 +129,26 @@ namespace Braveland.Book3.GameData
 							}
 							var key = generatedItem.Key;
 							var group = Groups[key.x];
-							var sl = group.Slots[key.y];
-							segment = FindItems(items, sl.MinTier, sl.MaxTier);
+							var otherSlot = group.Slots[key.y];
+							segment = FindItems(items, otherSlot.MinTier, otherSlot.MaxTier);
 							if (segment.length <= 0)
 							{
 								continue;
 							}
-							unusedItems.Add(key);
+							swappableSlots.Add(key);
 						}
-						if (unusedItems.Count == 0)
+						if (swappableSlots.Count == 0)
 						{
 							emptySlots.Add(randSlot);
 						}
 						else
 						{
-							var key = unusedItems[UnityEngine.Random.Range(0, unusedItems.Count)];
-							unusedItems.Clear();
+							var key = swappableSlots[UnityEngine.Random.Range(0, swappableSlots.Count)];
+							swappableSlots.Clear();
 
 							var group = Groups[key.x];
-							var sl = group.Slots[key.y];
-							segment = FindItems(items, sl.MinTier, sl.MaxTier);
+							var otherSlot = group.Slots[key.y];
+							segment = FindItems(items, otherSlot.MinTier, otherSlot.MaxTier);
 							var itemIndex = UnityEngine.Random.Range(segment.start, segment.end);
 							// Swap: the found item moves to this slot and its old slot gets a
 							// fresh item from its own range.
@@ -164,43 +164,43 @@ namespace Braveland.Book3.GameData
 				// At most one empty slot per group is rescued by widening tiers.
 				if (required > 0 && emptySlots.Count > 0)
 				{
-					var aindex = UnityEngine.Random.Range(0, emptySlots.Count);
-					var randomEmptySlot = emptySlots[aindex];
-					emptySlots.RemoveAt(aindex);
+					var emptyIndex = UnityEngine.Random.Range(0, emptySlots.Count);
+					var randomEmptySlot = emptySlots[emptyIndex];
+					emptySlots.RemoveAt(emptyIndex);
 
 					var emptySlot = Groups[gi].Slots[randomEmptySlot];
 
-					var searchUp = false;
+					var lastStepOutside = false;
 					// Alternates downward and upward one tier at a time: j=0 tries Min-1, j=1
 					// Max+1, j=2 Min-2 and so on. It stops once a step falls outside 1..4 right
 					// after an earlier step also did.
 					for (var j = 0; ; j++)
 					{
-						int minTier;
+						int tier;
 						if (j%2 != 0)
 						{
-							minTier = emptySlot.MaxTier + (j/2+1);
+							tier = emptySlot.MaxTier + (j/2+1);
 						}
 						else
 						{
-							minTier = emptySlot.MinTier - (j/2+1);
+							tier = emptySlot.MinTier - (j/2+1);
 						}
 
-						if (minTier < MinTier || minTier > MaxTier)
+						if (tier < MinTier || tier > MaxTier)
 						{
-							if (searchUp)
+							if (lastStepOutside)
 							{
 								break;
 							}
 							else
 							{
-								searchUp = true;
+								lastStepOutside = true;
 								continue;
 							}
 						}
 
-						searchUp = false;
-						var segment = FindItems(items, minTier, minTier);
+						lastStepOutside = false;
+						var segment = FindItems(items, tier, tier);
 						if (segment.length > 0)
 						{
 							var itemIndex = UnityEngine.Random.Range(segment.start, segment.end);
@@ -293,9 +293,9 @@ namespace Braveland.Book3.GameData
 	{
 		private readonly string groupName;
 
-		public ItemGenerationSlotAttribute(string subName)
+		public ItemGenerationSlotAttribute(string groupName)
 		{
-			groupName = subName;
+			this.groupName = groupName;
 		}
 
 		/// <summary>

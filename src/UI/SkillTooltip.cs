@@ -72,11 +72,11 @@ namespace Braveland.Book3.UI
         {
             if (invertY)
             {
-                var dp = GetComponent<PPSprite>();
-                dp.Play("tultip_1");
-                dp.offset = new Vector2(246.0f, -48.0f);
+                var sprite = GetComponent<PPSprite>();
+                sprite.Play("tultip_1");
+                sprite.offset = new Vector2(246.0f, -48.0f);
                 content.localPosition = new Vector3(252.0f, -28.0f, -0.5f);
-                layer.TouchArea = dp.GetSpriteArea();
+                layer.TouchArea = sprite.GetSpriteArea();
                 invertY = false;
                 invertX = transform.position.x > 0.0f;
             }
