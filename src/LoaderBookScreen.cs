@@ -14,7 +14,7 @@ namespace Braveland.Book3
         /// </summary>
         protected override void Awake()
         {
-            ProductsManager.CurrentProductId = 2;
+            ProductsManager.CurrentProductId = ProductsManager.Book3ProductId;
             Localization.LoadLanguages += delegate(object sender, LoadLocalesEventArgs e)
             {
                 // Keys are copied to a list first because removing entries from a dictionary while
@@ -22,7 +22,7 @@ namespace Braveland.Book3
                 var keys = new System.Collections.Generic.List<SystemLanguage>(e.locales.Keys);
                 for (int i = 0; i < keys.Count; i++)
                 {
-                    // A null or empty allowedLanguages list removes every locale.
+                    // An empty allowedLanguages list removes every locale.
                     if (System.Array.IndexOf(allowedLanguages, keys[i]) < 0)
                     {
                         e.locales.Remove(keys[i]);

@@ -13,7 +13,7 @@ namespace Braveland.Book3
         /// </summary>
         protected override void ConfigureSpecial()
         {
-            Braveland.GameData.ProductsManager.CurrentProductId = 2;
+            Braveland.GameData.ProductsManager.CurrentProductId = Braveland.GameData.ProductsManager.Book3ProductId;
 
             Camera c = PPGraphicsCore.current.camera;
             float aspect = c.aspect;
